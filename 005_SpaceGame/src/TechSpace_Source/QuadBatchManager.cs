@@ -1,0 +1,82 @@
+using Microsoft.Xna;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+
+using Velronor.GUI.DebugMenu;
+
+namespace SpaceGame
+{
+    public class QuadBatchManager : DrawableGameComponent
+    {//batches all draw quads
+        private static string[] QuadBatchTextureNames = { "Bullet", "Bullet2", "Plasma1", "Exhaust2", "PickupIcon" };
+        private QuadBatch[] Batches = new QuadBatch[5];
+
+        [DebugMenuItemBoolean("Rendering.Sprite Batches", DefaultBooleanNames.VisibleInvisible)]
+        public static bool DrawSpriteBatches = true;
+
+        public QuadBatchManager(Game g)
+            : base(g)
+        {
+        }
+
+        public QuadBatch GetBatchWithTexture(QuadBatchTexture texture)
+        {
+            return Batches[(int)texture];
+        }
+
+
+        protected override void LoadContent()
+        {
+            for (int i = 0; i < Batches.Length; i++)
+            {
+                Batches[i] = new QuadBatch();
+                Batches[i].LoadContent(GraphicsDevice);
+            }
+
+            base.LoadContent();
+        }
+
+        public virtual void ManualDraw()
+        {
+            if (!DrawSpriteBatches)
+                return;
+
+            globals.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = true;
+            globals.graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
+            globals.graphics.GraphicsDevice.RenderState.CullMode = CullMode.None;
+
+            globals.BillboardEffect billboard_effect = globals.billboard_effect;
+            billboard_effect.age_param.SetValue(1);
+            billboard_effect.worldViewProj_param.SetValueTranspose(globals.view * globals.proj);
+
+            DrawBatchesWithEffect(billboard_effect);
+
+            globals.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = false;
+            globals.graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
+        }
+
+        private void DrawBatchesWithEffect(globals.BillboardEffect billboard_effect)
+        {
+            Effect effect = billboard_effect.effect;
+
+            effect.Begin();
+            billboard_effect.first_pass.Begin();
+
+            for (int i = 0; i < Batches.Length; i++)
+            {
+                billboard_effect.baseTexture_param.SetValue(globals.textures[QuadBatchTextureNames[i]]);
+                effect.CommitChanges();
+
+                Batches[i].RenderBatch(GraphicsDevice);
+                Batches[i].Reset();
+            }
+            billboard_effect.first_pass.End();
+            effect.End();
+            
+        }
+    }
+}

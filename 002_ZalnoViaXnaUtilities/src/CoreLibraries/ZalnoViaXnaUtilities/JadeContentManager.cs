@@ -19,7 +19,11 @@ namespace ZalnoVia.XnaUtilities
         protected override System.IO.Stream OpenStream(string assetName)
         {
             string path = assetName + ".xnb";
+            try {
             return new StreamFile(path);
+            } catch (FileNotFoundException e) {
+                throw new ContentLoadException("The content file was not found.", e);
+            }
         }
     }
 }

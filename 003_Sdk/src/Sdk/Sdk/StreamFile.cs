@@ -102,6 +102,12 @@ namespace ZalnoVia {
 		/// beginning.
 		/// </summary>
 		unsafe public override long Position {
+			get {
+				if (my_file == null) {
+					throw new ObjectDisposedException("File");
+				}
+				return JadeSDK.StreamFile.Tell(my_file);
+			}
 			set {
 				if (my_file == null) {
 					throw new ObjectDisposedException("File");

@@ -61,7 +61,7 @@ namespace SpaceGame
         public override void Draw()
         {
             globals.skyBox.draw();
-            globals.ForegroundBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+            globals.ForegroundBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
             globals.ForegroundBatch.Draw(globals.textures["StarMap"], new Rectangle(0, 0, globals.resX, globals.resY), Color.White);
             globals.ForegroundBatch.DrawString(globals.Titillium22, globals.scenario.description, new Vector2(globals.TitleSafe.Left, globals.TitleSafe.Top), Color.White);
             btnNextScreen.Draw();

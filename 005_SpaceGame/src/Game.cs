@@ -8,6 +8,7 @@ using Microsoft.Xna.Framework.Storage;
 using System.Diagnostics.CodeAnalysis;
 using Velronor.GUI;
 using Velronor.GUI.DebugMenu;
+using DebugMenu = Velronor.GUI.DebugMenu;
 using SpaceGame;
 
 namespace SpaceGame
@@ -120,7 +121,7 @@ namespace SpaceGame
                      }
                   }
                }
-               if (mount.targetAngle != -1 && (globals.cutScene.state == CutSceneState.none || mount.ship.BS_Radius >= 100))
+               if (mount.targetAngle != -1 && (globals.cutScene.state == CutScene.CutSceneState.none || mount.ship.BS_Radius >= 100))
                {
                   BeginFire();
                }

@@ -116,11 +116,11 @@ namespace SpaceGame
                     new Rectangle(position.X,
                         position.Y,
                         (int)Math.Round(position.Width * (animationState / _MaxAnimationTime)),
-                        (int)Math.Round(position.Height * (animationState / _MaxAnimationTime))), new Color(255, 255, 255, (byte)(255f * (animationState / _MaxAnimationTime))));
+                        (int)Math.Round(position.Height * (animationState / _MaxAnimationTime))), new Color(255, 255, 255, (int)(255f * (animationState / _MaxAnimationTime))));
                 if (animationState == _MaxAnimationTime)
                 {
                     globals.ForegroundBatch.DrawString(globals.Titillium22, scenario.title, new Vector2(position.X + 10f, position.Y + 10f), Color.Gold, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0.5f);
-                    globals.ForegroundBatch.Draw(globals.textures["Dot_LightGray"], new Rectangle(position.X + 10, position.Y + 10 + (int)(globals.Titillium22.MeasureString(scenario.title).Y), position.Width - 20, 1), new Color(255, 255, 255, (byte)(255f * (animationState / _MaxAnimationTime))));
+                    globals.ForegroundBatch.Draw(globals.textures["Dot_LightGray"], new Rectangle(position.X + 10, position.Y + 10 + (int)(globals.Titillium22.MeasureString(scenario.title).Y), position.Width - 20, 1), new Color(255, 255, 255, (int)(255f * (animationState / _MaxAnimationTime))));
 
                     List<string> descLines = Functions.formatString(globals.Titillium22, scenario.description, (int)Math.Round(480 * globals.resizeFactor));
                     for (int i = 0; i < descLines.Count; i++)

@@ -102,7 +102,7 @@ namespace SpaceGame
 
       public override void Draw()
       {
-         globals.ForegroundBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+         globals.ForegroundBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
          Vector2 pos;
 
          switch (introState)

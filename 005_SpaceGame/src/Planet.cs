@@ -530,9 +530,9 @@ namespace SpaceGame
         {
             if (type == PLANETS.Saturn)
             {                
-                globals.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = true;
-                globals.graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
-                globals.graphics.GraphicsDevice.RenderState.CullMode = CullMode.None;
+                globals.graphics.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
+                globals.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
+                globals.graphics.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
                 globals.effects["billboardEffect"].Parameters["baseTexture"].SetValue(ringTexture);
 
                 //Rotation matrix
@@ -543,17 +543,13 @@ namespace SpaceGame
 
                 globals.effects["billboardEffect"].Parameters["worldViewProj"].SetValueTranspose(World * globals.view * globals.proj);
                 globals.effects["billboardEffect"].Parameters["age"].SetValue((int)(1));
-                globals.effects["billboardEffect"].CommitChanges();
 
-                globals.effects["billboardEffect"].Begin();
-                globals.effects["billboardEffect"].Techniques[0].Passes[0].Begin();
+                globals.effects["billboardEffect"].Techniques[0].Passes[0].Apply();
                 globals.quadRenderer.Render(Vector3.Zero, new Vector2(SaturnRingScale * Scale.X));
-                globals.effects["billboardEffect"].Techniques[0].Passes[0].End();
-                globals.effects["billboardEffect"].End();
                 
 
-                globals.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = false;
-                globals.graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
+                globals.graphics.GraphicsDevice.BlendState = BlendState.Opaque;
+                globals.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
             }            
         }
     }

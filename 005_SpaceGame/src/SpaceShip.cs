@@ -260,7 +260,6 @@ namespace SpaceGame
                     ((BasicEffect)mesh.Effects[0]).SpecularColor = (globals.LightColor);
                     ((BasicEffect)mesh.Effects[0]).AmbientLightColor = (globals.AmbientLightColor);
                     ((BasicEffect)mesh.Effects[0]).SpecularPower = 30.0f;
-                    ((BasicEffect)mesh.Effects[0]).CommitChanges();
                 }
                 else
                 {
@@ -268,7 +267,6 @@ namespace SpaceGame
                     mesh.Effects[0].Parameters["AmbientLightColor"].SetValue(globals.AmbientLightColor);
                     mesh.Effects[0].Parameters["Shininess"].SetValue(shininess);
                     mesh.Effects[0].Parameters["SpecularPower"].SetValue(specularPower);
-                    mesh.Effects[0].CommitChanges();
                 }
             }
         }
@@ -1505,7 +1503,6 @@ namespace SpaceGame
                             mesh.Effects[0].Parameters["View"].SetValue(globals.view);
                             mesh.Effects[0].Parameters["Projection"].SetValue(globals.proj);
                             mesh.Effects[0].Parameters["LightDirection"].SetValue(globals.lightDirection);
-                            mesh.Effects[0].CommitChanges();
                         }
                         mesh.Draw();
                     }

@@ -136,7 +136,7 @@ namespace SpaceGame
             {
                 CreditsView.Credits new_credits = new CreditsView.Credits();
 
-                string credits_txt_path = System.IO.Path.Combine(Microsoft.Xna.Framework.Storage.StorageContainer.TitleLocation, "Content\\credits.txt");
+                string credits_txt_path = System.IO.Path.Combine(Microsoft.Xna.Framework.Storage.StorageContainer.TitleLocation, "Content", "credits.txt");
                 string credits_group_name = "";
                 string credits_line;
                 System.IO.StreamReader credit_filestream = new System.IO.StreamReader(credits_txt_path);
@@ -434,7 +434,7 @@ namespace SpaceGame
 
         public override void Draw()
         {
-            globals.ForegroundBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.None);
+            globals.ForegroundBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
             globals.ForegroundBatch.Draw(globals.textures["Sky_Bg"], new Rectangle(globals.TitleSafe.Left, globals.TitleSafe.Top, globals.TitleSafe.Right, globals.TitleSafe.Bottom), new Color((byte)(255), (byte)(255), (byte)(255), (byte)255));
             globals.ForegroundBatch.End();
 
@@ -453,7 +453,7 @@ namespace SpaceGame
 
             globals.game.drawParticleSystems();
 
-            globals.ForegroundBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.None);
+            globals.ForegroundBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
             globals.ForegroundBatch.End();
 
             if (globals.bloom != null)
@@ -461,7 +461,7 @@ namespace SpaceGame
                 globals.bloom.Draw(globals.gameTime);
             }
 
-            globals.ForegroundBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.None);
+            globals.ForegroundBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
 
             if (ScreenState != MainScreenState.Buy)
             {

@@ -711,7 +711,7 @@ namespace SpaceGame.Scenarios
             // game finished
             // =====
             if ( gotoEscapingPoint != null && gotoEscapingPoint.state == Objective.ObjectiveState._CLOSED
-                && globals.cutScene.state == CutScene.CutSceneState._OFF
+                && globals.cutScene.state == CutScene.CutSceneState.none
                 )
             {
                 setMissionSuccess();

@@ -426,7 +426,7 @@ namespace SpaceGame
 
             if (DrawHUD)
             {
-                globals.ForegroundBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+                globals.ForegroundBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
 
                 if (globals.scenario.missionEndingDelay <= 0.0f && (globals.missionState != MissionState.running || !globals.players[0].ship.isAlive)) drawMissionConclusion();
                 else
@@ -434,7 +434,7 @@ namespace SpaceGame
 
                     if (this.alarmAlpha > float.Epsilon)
                     {
-                        globals.ForegroundBatch.Draw(globals.textures["Dot_Red"], new Rectangle(0, 0, globals.resX, globals.resY), new Color(255, 255, 255, (byte)this.alarmAlpha));
+                        globals.ForegroundBatch.Draw(globals.textures["Dot_Red"], new Rectangle(0, 0, globals.resX, globals.resY), new Color(255, 255, 255, (int)this.alarmAlpha));
                     }
 
                     if (globals.cutScene.state != CutScene.CutSceneState.none)
@@ -527,7 +527,7 @@ namespace SpaceGame
             #region Draw Subtitles
             if (!HideMessages && globals.scenario.curSubtitle != "" && globals.scenario.remainingSubtitleTime > 0f)
             {
-                globals.ForegroundBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+                globals.ForegroundBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
                 List<string> lines = globals.scenario.CurrentFormattedSubtitle;
                 for (int i = 0; i < lines.Count; ++i)
                 {

@@ -37,7 +37,7 @@ namespace SpaceGame
 				}
 				mesh.Draw();
 			}
-			globals.graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
+			globals.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
 		}
 	}
 }

@@ -140,10 +140,7 @@ namespace SpaceGame
                 return;
             }
 
-            // set our vertex declaration
-            device.VertexDeclaration = vertexDecl;
-
-            device.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, verts, 0, batched_quads * 4, ib, 0, batched_quads * 2);
+            device.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, verts, 0, batched_quads * 4, ib, 0, batched_quads * 2, vertexDecl);
         }
 
         public void Reset()
@@ -154,7 +151,7 @@ namespace SpaceGame
         public void LoadContent(GraphicsDevice device)
         {
 
-            vertexDecl = new VertexDeclaration(device, VertexPositionColorTexture.VertexElements);
+            vertexDecl = VertexPositionColorTexture.VertexDeclaration;
             verts = new VertexPositionColorTexture[batch_size * 4];
 
             // init our tex coordinates, Note that we could have used 4 differnt ones for some cool effects 

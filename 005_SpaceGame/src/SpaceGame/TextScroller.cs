@@ -28,6 +28,8 @@ namespace SpaceGame
 
         private SpriteFont my_font;
 
+        private static readonly RasterizerState scissor_test = new RasterizerState { CullMode = CullMode.None, ScissorTestEnable = true };
+
         // the (top,left) position of our scroller
         private Vector2 my_top_left_point = Vector2.Zero;
 
@@ -89,15 +91,11 @@ namespace SpaceGame
         {
             into.End();
 
-            device.RenderState.ScissorTestEnable = true;
-
             device.ScissorRectangle = new Rectangle((int)(my_top_left_point.X), (int)(my_top_left_point.Y), my_width, (int)StringMeasureHeight);
 
-            into.Begin();
+            into.Begin(SpriteSortMode.Deferred, null, null, null, scissor_test);
             into.DrawString(my_font, my_text, new Vector2(-my_position, 0f) + my_top_left_point, my_text_color);
             into.End();
-
-            device.RenderState.ScissorTestEnable = false;
 
             into.Begin();
          }

@@ -67,11 +67,14 @@ namespace SpaceGame
         /// </summary>
         protected Exception my_loading_thread_exception = null;
 
-        [DllImport("user32.dll")]
-        public static extern bool ClipCursor(ref RECT rcClip);
+        [DllImport("libSDL2-2.0.so.0")]
+        public static extern void SDL_SetWindowGrab(IntPtr window, bool grabbed);
 
-        [DllImport("kernel32.dll")]
-        public static extern void GlobalMemoryStatusEx(out MemoryStatus stat);
+        [DllImport("libSDL2-2.0.so.0")]
+        public static extern int SDL_GetSystemRAM();
+
+        [DllImport("libSDL2-2.0.so.0")]
+        public static extern int SDL_SetWindowGammaRamp(IntPtr window, short[] red, short[] green, short[] blue);
 
         public struct MemoryStatus
         {
@@ -102,18 +105,7 @@ namespace SpaceGame
 
         protected void LockMouseToWindow()
         {
-            RECT rect = new RECT();
-            Rectangle bounds = globals.game.Window.ClientBounds;
-
-            rect.Left = bounds.Left;
-            rect.Top = bounds.Top;
-            rect.Right = bounds.Right;
-            rect.Bottom = bounds.Bottom;
-
-            if (!ClipCursor(ref rect))
-            {
-                throw new InvalidOperationException("Could not clip cursor");
-            }
+            SDL_SetWindowGrab(globals.game.Window.Handle, true);
         }
 
         [DebugMenuItemBoolean("Rendering.FPS", DefaultBooleanNames.VisibleInvisible)]
@@ -141,7 +133,7 @@ namespace SpaceGame
             {
                 if (dm.Height >= 768 || dm.Width >= 1024)
                 {
-                    if (dm.Format == SurfaceFormat.Bgr32 && lastWidth != dm.Width && lastHeight != dm.Height) {
+                    if (dm.Format == SurfaceFormat.Color && lastWidth != dm.Width && lastHeight != dm.Height) {
                         globals.SupportedDisplayModes.Add(dm);
                         lastWidth = dm.Width;
                         lastHeight = dm.Height;
@@ -152,7 +144,7 @@ namespace SpaceGame
             readConfig();
             globals.graphics.PreferredBackBufferWidth = globals.resX;
             globals.graphics.PreferredBackBufferHeight = globals.resY;
-            globals.graphics.MinimumPixelShaderProfile = ShaderProfile.PS_2_0;
+            globals.graphics.GraphicsProfile = GraphicsProfile.HiDef;
 
             globals.resizeFactor = globals.resY / globals.baseResY;
 
@@ -328,7 +320,7 @@ namespace SpaceGame
             foreach (var adapter in GraphicsAdapter.Adapters) {
                 if (adapter.Description.Contains("PerfHUD")) {
                     e.GraphicsDeviceInformation.Adapter = adapter;
-                    e.GraphicsDeviceInformation.DeviceType = DeviceType.Reference;
+                    GraphicsAdapter.UseReferenceDevice = true;
                     break;
                 }
             }
@@ -336,33 +328,24 @@ namespace SpaceGame
             int qualityLevels = 0;
             GraphicsAdapter ga = e.GraphicsDeviceInformation.Adapter;
             SurfaceFormat format = ga.CurrentDisplayMode.Format;
-            if ( ga.CheckDeviceMultiSampleType(DeviceType.Hardware, format,
-                false, MultiSampleType.FourSamples, out qualityLevels) ) {
-                e.GraphicsDeviceInformation.PresentationParameters.MultiSampleQuality = qualityLevels - 1;
-                e.GraphicsDeviceInformation.PresentationParameters.MultiSampleType = MultiSampleType.FourSamples;
+            DepthFormat depth = e.GraphicsDeviceInformation.PresentationParameters.DepthStencilFormat;
+            if ( ga.QueryRenderTargetFormat(GraphicsProfile.HiDef, format,
+                depth, 4, out format, out depth, out qualityLevels) ) {
+                e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4;
             }
-            else if ( ga.CheckDeviceMultiSampleType( DeviceType.Hardware, format,
-                    false, MultiSampleType.TwoSamples, out qualityLevels) ) {
-                e.GraphicsDeviceInformation.PresentationParameters.MultiSampleQuality = qualityLevels - 1;
-                e.GraphicsDeviceInformation.PresentationParameters.MultiSampleType = MultiSampleType.TwoSamples;
+            else if ( ga.QueryRenderTargetFormat(GraphicsProfile.HiDef, format,
+                    depth, 2, out format, out depth, out qualityLevels) ) {
+                e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 2;
             }
         }
 
         private DepthFormat SelectStencilMode() {
             GraphicsAdapter ga = GraphicsAdapter.DefaultAdapter;
             SurfaceFormat format = ga.CurrentDisplayMode.Format;
-            if (ga.CheckDepthStencilMatch(DeviceType.Hardware, format, format, DepthFormat.Depth24Stencil8)) {
+            DepthFormat depth;
+            int samples;
+            if (ga.QueryRenderTargetFormat(GraphicsProfile.HiDef, format, DepthFormat.Depth24Stencil8, 0, out format, out depth, out samples)) {
                 return DepthFormat.Depth24Stencil8;
-            }
-            if (ga.CheckDepthStencilMatch(DeviceType.Hardware, format, format, DepthFormat.Depth24Stencil8Single)) {
-                return DepthFormat.Depth24Stencil8Single;
-            }
-            if (ga.CheckDepthStencilMatch(DeviceType.Hardware, format, format, DepthFormat.Depth24Stencil4)) {
-                return DepthFormat.Depth24Stencil4;
-            }
-
-            if (ga.CheckDepthStencilMatch(DeviceType.Hardware, format, format, DepthFormat.Depth15Stencil1)) {
-                return DepthFormat.Depth15Stencil1;
             }
 
             throw new ApplicationException("Could Not Find Stencil Buffer for Default Adapter");
@@ -370,7 +353,7 @@ namespace SpaceGame
 
         protected override void Initialize() {
             MemoryStatus status;
-            GlobalMemoryStatusEx(out status);
+            status.TotalPhysical = (ulong)SDL_GetSystemRAM() << 20;
             myTracker = new dotgametracker.Tracker(4, "gametracker.example", 80, "tracker/", "YOUR_TRACKER_KEY");
             Dictionary<string, object> stats = new Dictionary<string, object>();
             stats["screenx"] = globals.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth;
@@ -383,7 +366,6 @@ namespace SpaceGame
             stats["osversion"] = Environment.OSVersion.Version.ToString();
             if (GraphicsAdapter.DefaultAdapter != null) {
                 stats["gpudevice"] = GraphicsAdapter.DefaultAdapter.Description;
-                stats["gpudriver"] = GraphicsAdapter.DefaultAdapter.DriverVersion.ToString();
             }
 
             stats["distributor"] = 2;
@@ -434,7 +416,7 @@ namespace SpaceGame
 
             globals.camera = new Camera();
 
-            globals.vDec = new VertexDeclaration(globals.graphics.GraphicsDevice, SpriteVertex.VertexElements);
+            globals.vDec = new VertexDeclaration(SpriteVertex.VertexElements);
             
             //Gamefonts
             globals.Titillium22 = globals.content.Load<SpriteFont>(@"Content\Titillium22");
@@ -539,11 +521,11 @@ namespace SpaceGame
             globals.effects.Add("skySphereEffect", globals.content.Load<Effect>(@"Content\Effects\SkySphere"));
             globals.effects.Add("particleEffect", globals.content.Load<Effect>(@"Content\Effects\PointSprite"));
             globals.effects.Add("post_radialBlur", globals.content.Load<Effect>(@"Content\Effects\post_radialBlur"));
-            globals.effects.Add("normalMappingSelfIllumination", globals.content.Load<Effect>(@"Content\Models\NormalMappingWithSelfIllumination").Clone(globals.graphics.GraphicsDevice));
+            globals.effects.Add("normalMappingSelfIllumination", globals.content.Load<Effect>(@"Content\Models\NormalMappingWithSelfIllumination").Clone());
             globals.effects["skySphereEffect"].Parameters["SkyboxTexture"].SetValue(globals.content.Load<TextureCube>(@"Content\Models\Textures\sky"));
             globals.billboard_effect = new globals.BillboardEffect(globals.effects["billboardEffect"]);
             globals.shieldEffect = new ShieldEffect(globals.content.Load<Effect>(@"Content\Effects\ShieldEffect"), globals.textures_3d["noise3d"]);
-            my_basic_effect = new BasicEffect(globals.graphics.GraphicsDevice, null);
+            my_basic_effect = new BasicEffect(globals.graphics.GraphicsDevice);
         }
 
         /// <summary>
@@ -1058,9 +1040,7 @@ namespace SpaceGame
                 LastFakeSignOutOfGamer = FakeSignOutOfGamer;
             }
 
-            var time = new GameTime(orig_time.TotalRealTime,
-                TimeSpan.FromSeconds(orig_time.ElapsedRealTime.TotalSeconds * TimeScale),
-                orig_time.TotalGameTime,
+            var time = new GameTime(orig_time.TotalGameTime,
                 TimeSpan.FromSeconds(orig_time.ElapsedGameTime.TotalSeconds * TimeScale));
 
             // handle storage device resets
@@ -1068,7 +1048,7 @@ namespace SpaceGame
                 globals.storage_manager.HasStorageDevice &&
                 !globals.storage_manager.IsStorageDeviceConnected &&
                 !globals.info_screen.Visible && !Guide.IsVisible) {
-                device_selection_timeout = Math.Min(0, device_selection_timeout - orig_time.ElapsedRealTime.Milliseconds);
+                device_selection_timeout = Math.Min(0, device_selection_timeout - orig_time.ElapsedGameTime.Milliseconds);
                 if (device_selection_timeout < 0) {
                     globals.info_screen.ShowAcceptCancel(Functions.getString("main_StorageDeviceRemoved"), Functions.getString("main_StorageDeviceRemovedDesc").Replace("#", "\n"),
                         (c) => {
@@ -1279,13 +1259,11 @@ namespace SpaceGame
                 globals.graphics.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.Stencil | ClearOptions.DepthBuffer, Color.Black, 1.0f, 0);
 
                 // Be sure that the states are correct for drawing the objects
-                globals.graphics.GraphicsDevice.RenderState.CullMode = CullMode.None;
-                globals.graphics.GraphicsDevice.RenderState.DepthBufferEnable = true;
-                globals.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = false;
-                globals.graphics.GraphicsDevice.RenderState.AlphaTestEnable = false;
+                globals.graphics.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
+                globals.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+                globals.graphics.GraphicsDevice.BlendState = BlendState.Opaque;
 
-                globals.graphics.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-                globals.graphics.GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
+                globals.graphics.GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
 
                 JobProfiler.Profiler.RecordEventEnter("ScreenDraw");
                 switch (globals.GameState)
@@ -1336,15 +1314,11 @@ namespace SpaceGame
                     my_basic_effect.SpecularPower = 5;
                     my_basic_effect.AmbientLightColor = new Vector3(1f, 1f, 1f);
                     my_basic_effect.LightingEnabled = false;
-                    globals.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = false;
-                    globals.graphics.GraphicsDevice.RenderState.AlphaTestEnable = false;
-                    my_basic_effect.Begin();
+                    globals.graphics.GraphicsDevice.BlendState = BlendState.Opaque;
                     foreach (EffectPass pass in my_basic_effect.CurrentTechnique.Passes) {
-                        pass.Begin();
+                        pass.Apply();
                         DebugRenderer.Instance.Draw(globals.graphics.GraphicsDevice);
-                        pass.End();
                     }
-                    my_basic_effect.End();
                     DebugRenderer.Instance.Finish();
                 }
                 globals.ForegroundBatch.Begin();
@@ -1358,9 +1332,9 @@ namespace SpaceGame
                 if (globals.curMusic.IsPrepared && !globals.curMusic.IsPlaying)
                     globals.curMusic.Play();
 
-                globals.graphics.GraphicsDevice.Clear(Color.TransparentBlack);
+                globals.graphics.GraphicsDevice.Clear(Color.Transparent);
 
-                globals.ForegroundBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+                globals.ForegroundBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
 
                 Vector2 pos = new Vector2(((int)Math.Round((float)globals.resX * 0.5f)) - ((float)loadingBG.Width * globals.resizeFactor * 0.5f), (int)Math.Round((float)globals.resY * 0.3f));
                 globals.ForegroundBatch.Draw(loadingBG, pos, null, new Color(255, 255, 255, 255), 0f, new Vector2(0f, 0f), globals.resizeFactor, SpriteEffects.None, 0f);
@@ -1577,7 +1551,7 @@ namespace SpaceGame
 
             if (pScenario.Equals("Tutorial"))
             {
-                globals.scenario = new Tutorial();
+                globals.scenario = new SpaceGame.Scenarios.Mission01();
             }
             if (pScenario.Equals("Skirmish"))
             {
@@ -1706,7 +1680,7 @@ namespace SpaceGame
             globals.strings.Clear();
 
             // Build path to string file
-            string path = Path.Combine(StorageContainer.TitleLocation, "Content\\Strings\\" + pLanguage.ToString().ToLower() + ".txt");
+            string path = Path.Combine(StorageContainer.TitleLocation, "Content", "Strings", pLanguage.ToString().ToLower() + ".txt");
 
             // open string file
             StreamReader reader = new StreamReader(path);
@@ -1750,11 +1724,15 @@ namespace SpaceGame
         /// </summary>
         /// <param name="g_device"></param>
         public static void doScreenshot(GraphicsDevice g_device) {
-            ResolveTexture2D resTexture = new ResolveTexture2D(g_device,
+            Texture2D resTexture = new Texture2D(g_device,
                 g_device.PresentationParameters.BackBufferWidth,
                 g_device.PresentationParameters.BackBufferHeight,
-                1, SurfaceFormat.Rgb32);
-            g_device.ResolveBackBuffer(resTexture);
+                false, SurfaceFormat.Color);
+            Color[] pixels = new Color[resTexture.Width * resTexture.Height];
+            g_device.GetBackBufferData(pixels);
+            for (int i = 0; i < pixels.Length; i++)
+                pixels[i].A = 255; // the back buffer is saved without alpha
+            resTexture.SetData(pixels);
             string screenshots_dir = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures), "SolarStruggle Screenshots");
             if (!System.IO.Directory.Exists(screenshots_dir))
                 System.IO.Directory.CreateDirectory(screenshots_dir);
@@ -1766,7 +1744,8 @@ namespace SpaceGame
                 output_file = System.IO.Path.Combine(screenshots_dir, ScreenshotName(screenshot_index));
             } while (System.IO.File.Exists(output_file));
 
-            resTexture.Save(output_file, ImageFileFormat.Png);
+            using (Stream output = File.Create(output_file))
+                resTexture.SaveAsPng(output, resTexture.Width, resTexture.Height);
         }
 
         private static string ScreenshotName(int index) {
@@ -1775,8 +1754,6 @@ namespace SpaceGame
 
         public void SetGamma(bool _bCalibrate, float _fGamma)
         {
-            GammaRamp ramp = GraphicsDevice.GetGammaRamp();
-
             _fGamma = MathHelper.Clamp(_fGamma, -1.0f, 1.0f);
 
             short[] red = new short[256];
@@ -1787,11 +1764,7 @@ namespace SpaceGame
                 red[i] = green[i] = blue[i] = (short)(((short)((Math.Min(255.0f, (float)i * (_fGamma + 1.0f))) )) << 8);
             }
 
-            ramp.SetRed(red);
-            ramp.SetGreen(green);
-            ramp.SetBlue(blue);
-
-            GraphicsDevice.SetGammaRamp(_bCalibrate, ramp);
+            SDL_SetWindowGammaRamp(Window.Handle, red, green, blue);
         }
     }
 }

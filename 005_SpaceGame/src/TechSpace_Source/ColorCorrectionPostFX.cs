@@ -18,7 +18,8 @@ namespace SpaceGame
         public static bool DrawColorCorrection = true;
 
         public bool my_is_enabled = false;
-        private ResolveTexture2D resolveTarget;
+        private Texture2D resolveTarget;
+        private Color[] resolveData;
         private Effect my_correction_effect;
         private Texture3D my_current_tonemap = null;
 
@@ -45,7 +46,8 @@ namespace SpaceGame
             int BackBufferWidth = pp.BackBufferWidth;
             int BackBufferHeight = pp.BackBufferHeight;
             SurfaceFormat Format = pp.BackBufferFormat;
-            resolveTarget = new ResolveTexture2D(globals.graphics.GraphicsDevice, BackBufferWidth, BackBufferHeight, 1, Format);
+            resolveTarget = new Texture2D(globals.graphics.GraphicsDevice, BackBufferWidth, BackBufferHeight, false, Format);
+            resolveData = new Color[BackBufferWidth * BackBufferHeight];
 
         }
 
@@ -55,18 +57,16 @@ namespace SpaceGame
             if (DrawColorCorrection)
             {
 
-                globals.graphics.GraphicsDevice.ResolveBackBuffer(resolveTarget);
-                globals.ForegroundBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+                globals.graphics.GraphicsDevice.GetBackBufferData(resolveData);
+                resolveTarget.SetData(resolveData);
+                globals.ForegroundBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
 
                 globals.graphics.GraphicsDevice.Textures[1] = my_current_tonemap;
-                my_correction_effect.Begin();
                 foreach (EffectPass pass in my_correction_effect.CurrentTechnique.Passes)
                 {
-                    pass.Begin();
+                    pass.Apply();
                     globals.ForegroundBatch.Draw(resolveTarget, new Vector2(0, 0), Color.White);
-                    pass.End();
                 }
-                my_correction_effect.End();
                 globals.ForegroundBatch.End();
             }
         }

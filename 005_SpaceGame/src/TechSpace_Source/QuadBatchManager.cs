@@ -45,9 +45,9 @@ namespace SpaceGame
             if (!DrawSpriteBatches)
                 return;
 
-            globals.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = true;
-            globals.graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
-            globals.graphics.GraphicsDevice.RenderState.CullMode = CullMode.None;
+            globals.graphics.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
+            globals.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
+            globals.graphics.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
 
             globals.BillboardEffect billboard_effect = globals.billboard_effect;
             billboard_effect.age_param.SetValue(1);
@@ -55,27 +55,22 @@ namespace SpaceGame
 
             DrawBatchesWithEffect(billboard_effect);
 
-            globals.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = false;
-            globals.graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
+            globals.graphics.GraphicsDevice.BlendState = BlendState.Opaque;
+            globals.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
         }
 
         private void DrawBatchesWithEffect(globals.BillboardEffect billboard_effect)
         {
             Effect effect = billboard_effect.effect;
 
-            effect.Begin();
-            billboard_effect.first_pass.Begin();
-
             for (int i = 0; i < Batches.Length; i++)
             {
                 billboard_effect.baseTexture_param.SetValue(globals.textures[QuadBatchTextureNames[i]]);
-                effect.CommitChanges();
+                billboard_effect.first_pass.Apply();
 
                 Batches[i].RenderBatch(GraphicsDevice);
                 Batches[i].Reset();
             }
-            billboard_effect.first_pass.End();
-            effect.End();
             
         }
     }

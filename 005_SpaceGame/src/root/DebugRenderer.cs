@@ -370,8 +370,7 @@ namespace SpaceGame
         {
             if (LinesUsed > 0)
             {
-                device.VertexDeclaration = vpc_declaration;
-                device.DrawUserPrimitives(PrimitiveType.LineList, my_line_buffer, 0, LinesUsed);
+                device.DrawUserPrimitives(PrimitiveType.LineList, my_line_buffer, 0, LinesUsed, vpc_declaration);
             }
 
             my_batch.Begin();
@@ -397,7 +396,7 @@ namespace SpaceGame
         {
             if (vpc_declaration == null) 
             {
-                vpc_declaration = new VertexDeclaration(g.GraphicsDevice, VertexPositionColor.VertexElements);
+                vpc_declaration = VertexPositionColor.VertexDeclaration;
             }
 
             if (my_batch == null)

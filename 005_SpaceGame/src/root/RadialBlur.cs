@@ -13,7 +13,8 @@ namespace SpaceGame
 
         private RenderTarget2D colorRT;
         private RenderTarget2D depthRT;
-        private ResolveTexture2D resolveTarget;
+        private Texture2D resolveTarget;
+        private Color[] resolveData;
         private float my_intensity = 0;
 
         public bool isEnabled
@@ -32,8 +33,9 @@ namespace SpaceGame
 
             SurfaceFormat format = pp.BackBufferFormat;
 
-            colorRT = new RenderTarget2D(globals.graphics.GraphicsDevice, width, height, 1, format, pp.MultiSampleType, pp.MultiSampleQuality);
-            resolveTarget = new ResolveTexture2D(globals.graphics.GraphicsDevice, width, height, 1, format);
+            colorRT = new RenderTarget2D(globals.graphics.GraphicsDevice, width, height, false, format, DepthFormat.None, pp.MultiSampleCount, RenderTargetUsage.DiscardContents);
+            resolveTarget = new Texture2D(globals.graphics.GraphicsDevice, width, height, false, format);
+            resolveData = new Color[width * height];
 
         }
         public void draw()
@@ -46,18 +48,16 @@ namespace SpaceGame
                     globals.effects["post_radialBlur"].Parameters["BlurWidth"].SetValue((-globals.players[0].ship.CurVel * 0.015f) * my_intensity);
                 }
                 globals.effects["post_radialBlur"].Parameters["BlurStart"].SetValue(1);
-                globals.graphics.GraphicsDevice.ResolveBackBuffer(resolveTarget);
+                globals.graphics.GraphicsDevice.GetBackBufferData(resolveData);
+                resolveTarget.SetData(resolveData);
 
-                globals.ForegroundBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+                globals.ForegroundBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
 
-                globals.effects["post_radialBlur"].Begin();
                 foreach (EffectPass pass in globals.effects["post_radialBlur"].CurrentTechnique.Passes)
                 {
-                    pass.Begin();
+                    pass.Apply();
                     globals.ForegroundBatch.Draw(resolveTarget, new Vector2(0, 0), Color.White);
-                    pass.End();
                 }
-                globals.effects["post_radialBlur"].End();
 
                 globals.ForegroundBatch.End();
             }

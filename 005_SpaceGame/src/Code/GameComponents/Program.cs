@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows.Forms;
 
-using Awards;
+using torravan.Awards;
 
 namespace SpaceGame
 {
@@ -84,8 +84,12 @@ namespace SpaceGame
             if (globals.restartGame)
             {
                 Process program2 = new Process();
-                program2.StartInfo.FileName = "SolarStruggle.exe";
-                program2.StartInfo.UseShellExecute = true;
+                program2.StartInfo.FileName = Environment.ProcessPath;
+                if (System.IO.Path.GetFileNameWithoutExtension(Environment.ProcessPath) == "dotnet") // started as "dotnet SolarStruggle.dll"
+                    program2.StartInfo.ArgumentList.Add(typeof(Program).Assembly.Location);
+                foreach (string arg in args)
+                    program2.StartInfo.ArgumentList.Add(arg);
+                program2.StartInfo.UseShellExecute = false;
                 program2.Start();
             }
 		}

@@ -17,7 +17,7 @@ namespace SpaceGame
         Vector2 my_sector_center;
 
         Color my_full_color = Color.White;
-        Color my_inactive_color = Color.TransparentWhite;
+        Color my_inactive_color = new Color(Color.White, 0f);
         Color my_red = Color.Red;
         Color my_alpha_red = new Color(Color.Red, 0f);
 

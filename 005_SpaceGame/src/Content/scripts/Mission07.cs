@@ -739,7 +739,7 @@ namespace SpaceGame.Scenarios {
 			}
 
 			// player is on the way
-			if (this.gotoEscapePoint != null &&  this.gotoEscapePoint.state == Objective.ObjectiveState._UNRESOLVED && this.globals.cutScene.state == Cut_Scene.PlayState.Idle && !this.radio_escape_played) {
+			if (this.gotoEscapePoint != null &&  this.gotoEscapePoint.state == Objective.ObjectiveState._UNRESOLVED && globals.cutScene.state == CutScene.CutSceneState.none && !this.radio_escape_played) {
 				outlawBase1.playRadioMessage("story_retreat", true);
 				this.radio_escape_played = true;
 			}
@@ -748,7 +748,7 @@ namespace SpaceGame.Scenarios {
 			if (this.gotoEscapePoint != null && this.gotoEscapePoint.state == Objective.ObjectiveState._SUCCESS) {
 				// only while the player is still alive
 				if (this.playerShip.isAlive) {
-					this.globals.players[0].ship.isInvincible = true;
+					globals.players[0].ship.isInvincible = true;
 
 					switch (this.curStep) {
 						case -1:
@@ -827,7 +827,7 @@ namespace SpaceGame.Scenarios {
 			}
 
 			// cutscene done -> success
-			if (this.gotoEscapePoint != null && this.gotoEscapePoint.state == Objective.ObjectiveState._CLOSED && this.globals.cutScene.state == Cut_Scene.PlayState.Idle) {
+			if (this.gotoEscapePoint != null && this.gotoEscapePoint.state == Objective.ObjectiveState._CLOSED && globals.cutScene.state == CutScene.CutSceneState.none) {
 				this.setMissionSuccess();
 			}
 
@@ -1001,7 +1001,7 @@ namespace SpaceGame.Scenarios {
 			this.outlawGuide.pilotName = "Foxx";
 			this.outlawGuide.hullArmor = 3000.0f;
 			this.outlawGuide.engine.MaxVel = this.playerShip.engine.MaxVel;
-			this.outlawGuide.setTargetArrow(true, Microsoft.Xna.Framework.Graphics.Color.LimeGreen, true);
+			this.outlawGuide.setTargetArrow(true, Microsoft.Xna.Framework.Color.LimeGreen, true);
 			this.outlawGuide.prepareShip();
 
 			this.outlawBase1 = globals.shipFactory.CreateSpaceship(ShipType.Outlaw_BigTransporter, map.GetShipByID("BaseShip1").mTranslation, 1);

@@ -40,10 +40,10 @@ namespace SpaceGame
             base.DrawInfoContent(into, transition, box_size, box_center);
 
             var origin = box_center;
-            var color = Color.Lerp(Color.TransparentWhite, Color.White, transition);
-            var name_color = Color.Lerp(Color.TransparentWhite, Color.Gray, transition);
-            var level_color = Color.Lerp(Color.TransparentWhite, Color.GreenYellow, transition);
-            var info_color = Color.Lerp(Color.TransparentWhite, Color.Crimson, transition);
+            var color = Color.Lerp(new Color(Color.White, 0f), Color.White, transition);
+            var name_color = Color.Lerp(new Color(Color.White, 0f), Color.Gray, transition);
+            var level_color = Color.Lerp(new Color(Color.White, 0f), Color.GreenYellow, transition);
+            var info_color = Color.Lerp(new Color(Color.White, 0f), Color.Crimson, transition);
 
 
             if (this.LastActiveItem != null)

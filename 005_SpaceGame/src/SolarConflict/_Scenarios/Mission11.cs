@@ -63,8 +63,8 @@ namespace SpaceGame.Scenarios
 		public Mission11 () : base(11)
 		{
 			this.description = Functions.getString( "mission11_briefing" );
-            this.mapPosition = new Vector2((int)Math.Round(600 * this.globals.resizeFactor),
-                                            (int)Math.Round(400 * this.globals.resizeFactor));
+            this.mapPosition = new Vector2((int)Math.Round(600 * globals.resizeFactor),
+                                            (int)Math.Round(400 * globals.resizeFactor));
 			this.mapFile = "Content\\Maps\\mission11";
 		}
 		
@@ -390,7 +390,7 @@ namespace SpaceGame.Scenarios
 			}
 			
 			// Radio message
-			if ( destroyFirstKonsortiumWave != null && destroyFirstKonsortiumWave.state == Objective.ObjectiveState._UNRESOLVED && globals.cutScene.state == CutSceneState.Inactive && !radio_blockade_played ) {
+			if ( destroyFirstKonsortiumWave != null && destroyFirstKonsortiumWave.state == Objective.ObjectiveState._UNRESOLVED && globals.cutScene.state == CutScene.CutSceneState.none && !radio_blockade_played ) {
 				flagship.playRadioMessage ( "story_blockade", true );
 				radio_blockade_played = true;
 			}

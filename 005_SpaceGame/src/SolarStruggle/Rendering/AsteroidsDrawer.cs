@@ -21,10 +21,8 @@ namespace SpaceGame
                     globals.instanced_renderer.PushInstance(asteroid.InstancedModelID, asteroid.WorldMatrix);
                 }
 
-                RenderState render_state = globals.graphics.GraphicsDevice.RenderState;
-                render_state.DepthBufferEnable = true;
-                render_state.AlphaBlendEnable = false;
-                render_state.AlphaTestEnable = false;
+                globals.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+                globals.graphics.GraphicsDevice.BlendState = BlendState.Opaque;
 
                 globals.instanced_renderer.DrawAll();
                 globals.instanced_renderer.Reset();

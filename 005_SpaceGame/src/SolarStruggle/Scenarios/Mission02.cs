@@ -770,7 +770,7 @@ namespace SpaceGame.Scenarios
                 }
             }
 
-            if (destroyTransporterEscort != null && destroyTransporterEscort.state == Objective.ObjectiveState._CLOSED && globals.cutScene.state == CutScene.State._NONE)
+            if (destroyTransporterEscort != null && destroyTransporterEscort.state == Objective.ObjectiveState._CLOSED && globals.cutScene.state == CutScene.CutSceneState.none)
             {
                 setMissionSuccess();
             }
@@ -935,7 +935,7 @@ namespace SpaceGame.Scenarios
         public void OnFirstAttackDestroyed(object sender, EventArgs args)
         {
             this.destroyFirstAttack.state = Objective.ObjectiveState._SUCCESS;
-            this.globals.counter.isActive = false;
+            globals.counter.isActive = false;
             curStep = 0;
         }
 

@@ -46,7 +46,7 @@ namespace SpaceGame
 
         String activated = ""; // nothing = nothing; group0 = weapons; turrets = turrets
 
-        byte selected = 0; // for color variation
+        int selected = 0; // for color variation
 
         // Click methods
         Button btnNextScreen = null;
@@ -72,22 +72,22 @@ namespace SpaceGame
             btnNextWeapon.Click += new Button.ButtonClickedListener(ClickNextWeapon);
         }
 
-        public void ClickPrevWeapon(object sender, EventArgs args)
+        public virtual void ClickPrevWeapon(object sender, EventArgs args)
         {
             globals.audioManager.PlayMenuAcceptCue();
         }
 
-        public void ClickNextWeapon(object sender, EventArgs args)
+        public virtual void ClickNextWeapon(object sender, EventArgs args)
         {
             globals.audioManager.PlayMenuAcceptCue();
         }
 
-        public void ClickPrevScreen(object sender, EventArgs args)
+        public virtual void ClickPrevScreen(object sender, EventArgs args)
         {
             globals.audioManager.PlayMenuAcceptCue();
         }
 
-        public void ClickNextScreen(object sender, EventArgs args)
+        public virtual void ClickNextScreen(object sender, EventArgs args)
         {
             globals.audioManager.PlayMenuAcceptCue();
         }
@@ -232,7 +232,7 @@ namespace SpaceGame
             globals.stardust.draw();
             if (globals.bloom != null) globals.bloom.Draw(globals.gameTime);
             
-            globals.ForegroundBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+            globals.ForegroundBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
 
             // navigation & buttons
             btnNextScreen.Draw();

@@ -82,13 +82,11 @@ namespace SpaceGame {
                     ((BasicEffect)mesh.Effects[0]).SpecularColor = new Vector3(0.6f, 0.6f, 0.6f);
                     ((BasicEffect)mesh.Effects[0]).AmbientLightColor = new Vector3(0.5f, 0.5f, 0.5f);
                     ((BasicEffect)mesh.Effects[0]).SpecularPower = 30;
-                    ((BasicEffect)mesh.Effects[0]).CommitChanges();
                 } else {
                     mesh.Effects[0].Parameters["LightColor"].SetValue(globals.LightColor);
                     mesh.Effects[0].Parameters["AmbientLightColor"].SetValue(globals.AmbientLightColor);
                     mesh.Effects[0].Parameters["Shininess"].SetValue(shininess);
                     mesh.Effects[0].Parameters["SpecularPower"].SetValue(specularPower);
-                    mesh.Effects[0].CommitChanges();
                 }
             }
         }
@@ -295,7 +293,6 @@ namespace SpaceGame {
                         mesh.Effects[0].Parameters["View"].SetValue(globals.view);
                         mesh.Effects[0].Parameters["Projection"].SetValue(globals.proj);
                         mesh.Effects[0].Parameters["LightDirection"].SetValue(globals.lightDirection);
-                        mesh.Effects[0].CommitChanges();
                     }
                     mesh.Draw();
                 }

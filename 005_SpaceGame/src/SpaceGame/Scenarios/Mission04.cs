@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Awards;
+using torravan.Awards;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using System.Collections.Generic;
-using Storage;
 using torravan.Storage;
 
 namespace SpaceGame.Scenarios
@@ -577,7 +576,7 @@ namespace SpaceGame.Scenarios
 
             // mission 4 step 4
             #region objective5
-            if (protectBoardingCrew != null && protectBoardingCrew.state == Objective.ObjectiveState._CLOSED && globals.cutScene.state == CutScene.CUTSCENE_OFF)
+            if (protectBoardingCrew != null && protectBoardingCrew.state == Objective.ObjectiveState._CLOSED && globals.cutScene.state == CutScene.CutSceneState.none)
             {
                 setMissionSuccess();
             }

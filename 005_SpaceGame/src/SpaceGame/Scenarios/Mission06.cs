@@ -370,7 +370,7 @@ namespace SpaceGame.Scenarios
 			}
 ////////////////////////////////////
 
-            if (destroyWave1.state == Objective.ObjectiveState._CLOSED && globals.cutScene.state == CutSceneState.NotStarted)
+            if (destroyWave1.state == Objective.ObjectiveState._CLOSED && globals.cutScene.state == CutScene.CutSceneState.none)
             {
                 if (protectScout != null && protectScout.state == Objective.ObjectiveState._UNRESOLVED)
                 {
@@ -550,7 +550,7 @@ namespace SpaceGame.Scenarios
                 }
             }
 
-			if (missionWon && curStep == 5 && globals.cutScene.state == CutSceneState.NotStarted)
+			if (missionWon && curStep == 5 && globals.cutScene.state == CutScene.CutSceneState.none)
 			{
 				setMissionSuccess();
 			}

@@ -71,6 +71,7 @@ namespace SpaceGame
             }
         }
         public float particleSize = 2f;
+        private QuadBatch quads;
 
         public List<ParticleEffector> effectors = new List<ParticleEffector>();
 
@@ -108,46 +109,38 @@ namespace SpaceGame
         }
         public virtual void draw()
         {
-            globals.graphics.GraphicsDevice.RenderState.PointSpriteEnable = true;
-            globals.graphics.GraphicsDevice.RenderState.PointSize = particleSize;
-            globals.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = true;
-            globals.graphics.GraphicsDevice.RenderState.AlphaBlendOperation = BlendFunction.Add;
-            globals.graphics.GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;
-            globals.graphics.GraphicsDevice.RenderState.DestinationBlend = Blend.One;
-            globals.graphics.GraphicsDevice.RenderState.SeparateAlphaBlendEnabled = false;
-            globals.graphics.GraphicsDevice.RenderState.AlphaTestEnable = true;
-            globals.graphics.GraphicsDevice.RenderState.AlphaFunction = CompareFunction.Greater;
-            globals.graphics.GraphicsDevice.RenderState.ReferenceAlpha = 0;
-            globals.graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
-            globals.graphics.GraphicsDevice.VertexDeclaration = globals.vDec;
+            if (quads == null)
+            {
+                quads = new QuadBatch();
+                quads.LoadContent(globals.graphics.GraphicsDevice);
+            }
+            globals.graphics.GraphicsDevice.BlendState = BlendState.Additive;
+            globals.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
             Matrix worldMatrix = Matrix.Identity;
             Matrix wvp = worldMatrix * globals.view * globals.proj;
 
             globals.effects["particleEffect"].Parameters["WorldViewProj"].SetValue(wvp);
             globals.effects["particleEffect"].Parameters["SpriteTexture"].SetValue(this.texture);
 
-            globals.effects["particleEffect"].Begin();
-
             foreach (EffectPass pass in globals.effects["particleEffect"].CurrentTechnique.Passes)
             {
 
-                pass.Begin();
+                pass.Apply();
 
-                globals.graphics.GraphicsDevice.DrawUserPrimitives<SpriteVertex>(PrimitiveType.PointList, particles, 0, particles.Length / 3);
-
-                globals.graphics.GraphicsDevice.DrawUserPrimitives<SpriteVertex>(PrimitiveType.PointList, particles, particles.Length / 3, particles.Length / 3);
-
-                globals.graphics.GraphicsDevice.DrawUserPrimitives<SpriteVertex>(PrimitiveType.PointList, particles, (2*particles.Length) / 3, particles.Length / 3);
-
-                pass.End();
+                // no point sprites: each particle is a camera-facing quad, drawn in batches of 1000
+                for (int i = 0; i < particles.Length; i++)
+                {
+                    quads.QueueBillboard(ref particles[i].Position, new Vector2(particleSize), particles[i].Color);
+                    if (i % 1000 == 999 || i == particles.Length - 1)
+                    {
+                        quads.RenderBatch(globals.graphics.GraphicsDevice);
+                        quads.Reset();
+                    }
+                }
             }
 
-            globals.effects["particleEffect"].End();
-
-            globals.graphics.GraphicsDevice.RenderState.PointSpriteEnable = false;
-            globals.graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
-            globals.graphics.GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;
-            globals.graphics.GraphicsDevice.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
+            globals.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+            globals.graphics.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
         }
     }
 }

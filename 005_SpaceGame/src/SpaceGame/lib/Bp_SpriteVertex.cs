@@ -31,17 +31,17 @@ namespace SpaceGame
 
         public static readonly VertexElement[] VertexElements = new VertexElement[]
 		{
-			new VertexElement( 0, 0, VertexElementFormat.Vector3, 
-				VertexElementMethod.Default, VertexElementUsage.Position, 0 ),
+			new VertexElement( 0, VertexElementFormat.Vector3, 
+				VertexElementUsage.Position, 0 ),
 
-            new VertexElement( 0, sizeof( float) *3, VertexElementFormat.Color, 
-				VertexElementMethod.Default, VertexElementUsage.Color, 0 ),
+            new VertexElement( sizeof( float) *3, VertexElementFormat.Color, 
+				VertexElementUsage.Color, 0 ),
 
-            new VertexElement( 0, sizeof( float )*7, VertexElementFormat.Vector3, 
-				VertexElementMethod.Default, VertexElementUsage.TextureCoordinate, 0 ),
+            new VertexElement( sizeof( float )*7, VertexElementFormat.Vector3, 
+				VertexElementUsage.TextureCoordinate, 0 ),
             
-            new VertexElement( 0 , sizeof( float )*10, VertexElementFormat.Vector3, 
-				VertexElementMethod.Default, VertexElementUsage.TextureCoordinate,1 )
+            new VertexElement( sizeof( float )*10, VertexElementFormat.Vector3, 
+				VertexElementUsage.TextureCoordinate,1 )
 
 		};
 

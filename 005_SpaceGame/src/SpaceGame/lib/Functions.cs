@@ -204,9 +204,8 @@ namespace SpaceGame
             ModelMesh mesh = sampleMesh.Meshes[0];
             ModelMeshPart meshPart = mesh.MeshParts[0];
 
-            globals.graphics.GraphicsDevice.Vertices[0].SetSource(mesh.VertexBuffer, meshPart.StreamOffset, meshPart.VertexStride);
-            globals.graphics.GraphicsDevice.VertexDeclaration = meshPart.VertexDeclaration;
-            globals.graphics.GraphicsDevice.Indices = mesh.IndexBuffer;
+            globals.graphics.GraphicsDevice.SetVertexBuffer(meshPart.VertexBuffer);
+            globals.graphics.GraphicsDevice.Indices = meshPart.IndexBuffer;
 
 
             Effect effect = pEffect;
@@ -214,18 +213,13 @@ namespace SpaceGame
             EffectTechnique newTechnique = string.IsNullOrEmpty(technique) ? effect.Techniques[0] : effect.Techniques[technique];
 
             effect.CurrentTechnique = newTechnique;
-            effect.Begin();
 
             for (int p = 0; p < newTechnique.Passes.Count; p++)
             {
-                newTechnique.Passes[p].Begin();
+                newTechnique.Passes[p].Apply();
 
-                globals.graphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, meshPart.BaseVertex, 0, meshPart.NumVertices,meshPart.StartIndex, meshPart.PrimitiveCount);
-
-                newTechnique.Passes[p].End();
+                globals.graphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, meshPart.VertexOffset, meshPart.StartIndex, meshPart.PrimitiveCount);
             }
-
-            effect.End();
         }
 
 

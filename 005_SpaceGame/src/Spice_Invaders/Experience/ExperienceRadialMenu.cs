@@ -84,11 +84,11 @@ namespace SpaceGame
 
             Vector2 box_position = box_center;
 
-            Microsoft.Xna.Framework.Graphics.Color text_color = Microsoft.Xna.Framework.Graphics.Color.Lerp(Microsoft.Xna.Framework.Graphics.Color.TransparentWhite, Microsoft.Xna.Framework.Graphics.Color.White, transition);
-            Microsoft.Xna.Framework.Graphics.Color text_default_color = Microsoft.Xna.Framework.Graphics.Color.Lerp(Microsoft.Xna.Framework.Graphics.Color.TransparentWhite, Microsoft.Xna.Framework.Graphics.Color.Gray, transition);
-            Microsoft.Xna.Framework.Graphics.Color buffed_color = Microsoft.Xna.Framework.Graphics.Color.Lerp(Microsoft.Xna.Framework.Graphics.Color.TransparentWhite, Microsoft.Xna.Framework.Graphics.Color.Orange, transition);
-            Microsoft.Xna.Framework.Graphics.Color buying_color = Microsoft.Xna.Framework.Graphics.Color.Lerp(Microsoft.Xna.Framework.Graphics.Color.TransparentWhite, Microsoft.Xna.Framework.Graphics.Color.GreenYellow, transition);
-            Microsoft.Xna.Framework.Graphics.Color not_buying_color = Microsoft.Xna.Framework.Graphics.Color.Lerp(Microsoft.Xna.Framework.Graphics.Color.TransparentWhite, Microsoft.Xna.Framework.Graphics.Color.Red, transition);
+            Microsoft.Xna.Framework.Color text_color = Microsoft.Xna.Framework.Color.Lerp(new Microsoft.Xna.Framework.Color(Microsoft.Xna.Framework.Color.White, 0f), Microsoft.Xna.Framework.Color.White, transition);
+            Microsoft.Xna.Framework.Color text_default_color = Microsoft.Xna.Framework.Color.Lerp(new Microsoft.Xna.Framework.Color(Microsoft.Xna.Framework.Color.White, 0f), Microsoft.Xna.Framework.Color.Gray, transition);
+            Microsoft.Xna.Framework.Color buffed_color = Microsoft.Xna.Framework.Color.Lerp(new Microsoft.Xna.Framework.Color(Microsoft.Xna.Framework.Color.White, 0f), Microsoft.Xna.Framework.Color.Orange, transition);
+            Microsoft.Xna.Framework.Color buying_color = Microsoft.Xna.Framework.Color.Lerp(new Microsoft.Xna.Framework.Color(Microsoft.Xna.Framework.Color.White, 0f), Microsoft.Xna.Framework.Color.GreenYellow, transition);
+            Microsoft.Xna.Framework.Color not_buying_color = Microsoft.Xna.Framework.Color.Lerp(new Microsoft.Xna.Framework.Color(Microsoft.Xna.Framework.Color.White, 0f), Microsoft.Xna.Framework.Color.Red, transition);
 
 
             if (LastActiveItem != null)

@@ -50,8 +50,8 @@ namespace Menu
 
             float transition = (float)Math.Sqrt(my_smooth_visible.Time);
 
-            into.Draw(my_skin.BlackIdentity, new Rectangle(0, 0, SpaceGame.globals.resX, SpaceGame.globals.resY), Microsoft.Xna.Framework.Graphics.Color.Lerp(Microsoft.Xna.Framework.Graphics.Color.TransparentWhite, new Microsoft.Xna.Framework.Graphics.Color(Color.White, 0.75f), transition));
-            into.Draw(my_skin.MenuBackground, menu_center, null, Microsoft.Xna.Framework.Graphics.Color.Lerp(Microsoft.Xna.Framework.Graphics.Color.TransparentWhite, new Microsoft.Xna.Framework.Graphics.Color(Color.White, 0.5f), transition), 0.0f, new Vector2(my_skin.MenuBackground.Width, my_skin.MenuBackground.Height) * 0.5f, BackgroundRadius, SpriteEffects.None, 0.0f);
+            into.Draw(my_skin.BlackIdentity, new Rectangle(0, 0, SpaceGame.globals.resX, SpaceGame.globals.resY), Microsoft.Xna.Framework.Color.Lerp(new Microsoft.Xna.Framework.Color(Microsoft.Xna.Framework.Color.White, 0f), new Microsoft.Xna.Framework.Color(Color.White, 0.75f), transition));
+            into.Draw(my_skin.MenuBackground, menu_center, null, Microsoft.Xna.Framework.Color.Lerp(new Microsoft.Xna.Framework.Color(Microsoft.Xna.Framework.Color.White, 0f), new Microsoft.Xna.Framework.Color(Color.White, 0.5f), transition), 0.0f, new Vector2(my_skin.MenuBackground.Width, my_skin.MenuBackground.Height) * 0.5f, BackgroundRadius, SpriteEffects.None, 0.0f);
 
             int my_index = 0;
             for (int i = 0; i < my_items.Count; ++i)
@@ -78,7 +78,7 @@ namespace Menu
                 arrow.Normalize();
                 float rotation = (float)(Math.Atan2(arrow.Y, arrow.X) - (Math.PI * 0.5));
 
-                into.Draw(Skin.Arrow, MenuCenter - arrow * menu_radius / 2.0f, null, Microsoft.Xna.Framework.Graphics.Color.White, rotation, new Vector2(Skin.Arrow.Width / 2.0f, Skin.Arrow.Height / 2.0f), transition, SpriteEffects.None, 0.5f);
+                into.Draw(Skin.Arrow, MenuCenter - arrow * menu_radius / 2.0f, null, Microsoft.Xna.Framework.Color.White, rotation, new Vector2(Skin.Arrow.Width / 2.0f, Skin.Arrow.Height / 2.0f), transition, SpriteEffects.None, 0.5f);
             }
 
             AfterDraw(into, transition);
@@ -104,7 +104,7 @@ namespace Menu
 
         protected virtual void AfterDraw(SpriteBatch into, float transition)
         {
-            into.Draw(Skin.ButtonLeftStick, MenuCenter, null, Microsoft.Xna.Framework.Graphics.Color.White, 0.0f, new Vector2(Skin.ButtonLeftStick.Width / 2.0f, Skin.ButtonLeftStick.Height / 2.0f), 1.0f, SpriteEffects.None, 0.5f);
+            into.Draw(Skin.ButtonLeftStick, MenuCenter, null, Microsoft.Xna.Framework.Color.White, 0.0f, new Vector2(Skin.ButtonLeftStick.Width / 2.0f, Skin.ButtonLeftStick.Height / 2.0f), 1.0f, SpriteEffects.None, 0.5f);
         }
 
         protected Vector2 CalculateItemDirection(float angle)

@@ -63,7 +63,7 @@ namespace Menu
             Rectangle wiggle_on_top = box;
             wiggle_on_top.Offset(new Point((int)wiggle.X, (int)wiggle.Y));
 
-            Color transition_color = Color.Lerp(Color.TransparentWhite, Color.White, transition);
+            Color transition_color = Color.Lerp(new Color(Color.White, 0f), Color.White, transition);
             into.Draw(Skin.InfoBackground, wiggle_on_top, null, transition_color, 0.0f, Vector2.Zero, SpriteEffects.None, 0.9f);
 
             my_text_scroller.TextColor = transition_color;

@@ -260,27 +260,27 @@ namespace SpaceGame
 					globals.bloom.Draw(globals.gameTime);
 				}
 				
-                globals.ForegroundBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+                globals.ForegroundBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
 
-                globals.ForegroundBatch.DrawString(globals.GothamNights, Functions.getString("mission_selection"), new Vector2(globals.TitleSafe4_3.Left, globals.TitleSafe4_3.Top - (24 * globals.resizeFactor)), new Color(255, 255, 255, alpha), 0, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
+                globals.ForegroundBatch.DrawString(globals.GothamNights, Functions.getString("mission_selection"), new Vector2(globals.TitleSafe4_3.Left, globals.TitleSafe4_3.Top - (24 * globals.resizeFactor)), new Color(255, 255, 255, (int)alpha), 0, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
                 
-                globals.ForegroundBatch.Draw(globals.textures["Box1_V"], posMissionList, null, new Color(255, 255, 255, alpha), 0.0f, Vector2.Zero, SpriteEffects.None, 0.0f);
+                globals.ForegroundBatch.Draw(globals.textures["Box1_V"], posMissionList, null, new Color(255, 255, 255, (int)alpha), 0.0f, Vector2.Zero, SpriteEffects.None, 0.0f);
                 
                 if (globals.scenario != null)
                 {
-                    globals.ForegroundBatch.DrawString(globals.Titillium40, globals.scenario.title, new Vector2(posMissionList.Left + (int)Math.Round(30 * globals.resizeFactor), posMissionList.Top + 13), new Color(255, 215, 2, alpha), 0, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
+                    globals.ForegroundBatch.DrawString(globals.Titillium40, globals.scenario.title, new Vector2(posMissionList.Left + (int)Math.Round(30 * globals.resizeFactor), posMissionList.Top + 13), new Color(255, 215, 2, (int)alpha), 0, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
 
                     List<string> tmpFormattedList = Functions.formatString(globals.Titillium34, globals.scenario.description, (int)Math.Round(540 * globals.resizeFactor));
 
                     for (int i = 0; i < tmpFormattedList.Count; i++)
                     {
-                        globals.ForegroundBatch.DrawString(globals.Titillium34, tmpFormattedList[i], new Vector2(posMissionList.Left + (int)Math.Round(30 * globals.resizeFactor), posMissionList.Top + 53 + i * 25), new Color(192, 192, 192, alpha), 0, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
+                        globals.ForegroundBatch.DrawString(globals.Titillium34, tmpFormattedList[i], new Vector2(posMissionList.Left + (int)Math.Round(30 * globals.resizeFactor), posMissionList.Top + 53 + i * 25), new Color(192, 192, 192, (int)alpha), 0, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
                     }
-                    globals.ForegroundBatch.DrawString(globals.Titillium40, Functions.getString("mission_switch"), new Vector2(globals.TitleSafe4_3.Left + globals.textures["Arrow_Left_w"].Width * 2 + 15, globals.TitleSafe4_3.Bottom - (int)Math.Round(globals.textures["Arrow_Left_w"].Height * globals.resizeFactor)), new Color(192, 192, 192, alpha), 0, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
+                    globals.ForegroundBatch.DrawString(globals.Titillium40, Functions.getString("mission_switch"), new Vector2(globals.TitleSafe4_3.Left + globals.textures["Arrow_Left_w"].Width * 2 + 15, globals.TitleSafe4_3.Bottom - (int)Math.Round(globals.textures["Arrow_Left_w"].Height * globals.resizeFactor)), new Color(192, 192, 192, (int)alpha), 0, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
                     if (globals.aspectRatioRes > 1.34)
-                        globals.ForegroundBatch.DrawString(globals.Titillium40, Functions.getString("mission_zoom"), new Vector2(globals.TitleSafe4_3.Left + globals.textures["Arrow_Up_w"].Width * 2 + 15, globals.TitleSafe4_3.Bottom - (int)Math.Round((globals.textures["Arrow_Up_w"].Height * 2 + 5) * globals.resizeFactor)), new Color(192, 192, 192, alpha), 0, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
+                        globals.ForegroundBatch.DrawString(globals.Titillium40, Functions.getString("mission_zoom"), new Vector2(globals.TitleSafe4_3.Left + globals.textures["Arrow_Up_w"].Width * 2 + 15, globals.TitleSafe4_3.Bottom - (int)Math.Round((globals.textures["Arrow_Up_w"].Height * 2 + 5) * globals.resizeFactor)), new Color(192, 192, 192, (int)alpha), 0, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
                     else
-                        globals.ForegroundBatch.DrawString(globals.Titillium40, Functions.getString("mission_zoom"), new Vector2(globals.TitleSafe4_3.Left + globals.textures["Arrow_Up_w"].Width * 2 + 15, globals.TitleSafe4_3.Bottom - (int)Math.Round((globals.textures["Arrow_Up_w"].Height * 2 + 5) * globals.resizeFactor)), new Color(192, 192, 192, alpha), 0, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
+                        globals.ForegroundBatch.DrawString(globals.Titillium40, Functions.getString("mission_zoom"), new Vector2(globals.TitleSafe4_3.Left + globals.textures["Arrow_Up_w"].Width * 2 + 15, globals.TitleSafe4_3.Bottom - (int)Math.Round((globals.textures["Arrow_Up_w"].Height * 2 + 5) * globals.resizeFactor)), new Color(192, 192, 192, (int)alpha), 0, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
 
                     if (globals.players[0].CanPlayMission(selectedMission))
                         btnNextScreen.Draw();

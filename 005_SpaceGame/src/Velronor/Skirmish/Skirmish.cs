@@ -1815,7 +1815,7 @@ namespace SpaceGame
             for (int i = 0; i < globals.players[0].ship.systems.Count; i++)
             {
                 SystemMount cur_system_wrapper = globals.players[0].ship.systems[i];
-                Device cur_system = cur_system_wrapper.system;
+                ShipSystem cur_system = cur_system_wrapper.system;
                 Menu.RadialMenuItemText item = null;
                 if (cur_system != null)
                 {

@@ -154,7 +154,6 @@ namespace SpaceGame
             Vector4 shield_color = new Vector4(Vector3.Lerp(red_shield, blue_shield, shield_power), 1.0f - (float)Math.Pow(1.05f - shield_power, 10));
             my_shield_color_param.SetValue(shield_color);
             GraphicsDevice device = globals.graphics.GraphicsDevice;
-            my_effect.Begin(SaveStateMode.None);
             for (int i = 0; i < my_effect.CurrentTechnique.Passes.Count; ++i)
             {
                 for (int j = 0; j < shield_model.Meshes.Count; ++j)
@@ -163,22 +162,17 @@ namespace SpaceGame
                     Matrix world = the_temp_bone_matrix_array[mesh.ParentBone.Index] * world_matrix;
                     my_world_matrix_param.SetValue(world);
                     my_world_view_projection_matrix_param.SetValue(world * globals.view * globals.proj);
-                    my_effect.CommitChanges();
-                    my_effect.CurrentTechnique.Passes[i].Begin();
+                    my_effect.CurrentTechnique.Passes[i].Apply();
 
                     for (int k = 0; k < mesh.MeshParts.Count; ++k)
                     {
                         ModelMeshPart meshpart = mesh.MeshParts[k];
-                        device.VertexDeclaration = meshpart.VertexDeclaration;
-                        device.Vertices[0].SetSource(mesh.VertexBuffer, meshpart.StreamOffset, meshpart.VertexStride);
-                        device.Indices = mesh.IndexBuffer;
-                        device.DrawIndexedPrimitives(PrimitiveType.TriangleList, meshpart.BaseVertex, 0, meshpart.NumVertices, meshpart.StartIndex, meshpart.PrimitiveCount);
+                        device.SetVertexBuffer(meshpart.VertexBuffer);
+                        device.Indices = meshpart.IndexBuffer;
+                        device.DrawIndexedPrimitives(PrimitiveType.TriangleList, meshpart.VertexOffset, meshpart.StartIndex, meshpart.PrimitiveCount);
                     }
-
-                    my_effect.CurrentTechnique.Passes[i].End();
                 }
             }
-            my_effect.End();
         }
 
         Effect my_effect;

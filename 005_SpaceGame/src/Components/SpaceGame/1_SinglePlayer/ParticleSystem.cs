@@ -15,22 +15,22 @@ namespace SpaceGame
         public static readonly VertexElement[] VertexElements = new VertexElement[]
         {
             new VertexElement(
-                0, 0, VertexElementFormat.Vector3,
-                VertexElementMethod.Default, VertexElementUsage.Position, 0),
+                0, VertexElementFormat.Vector3,
+                VertexElementUsage.Position, 0),
 
             new VertexElement(
-                0, sizeof(float) * 3, VertexElementFormat.Vector3,
-                VertexElementMethod.Default, VertexElementUsage.Normal, 0),
+                sizeof(float) * 3, VertexElementFormat.Vector3,
+                VertexElementUsage.Normal, 0),
 
             new VertexElement(
-                0, sizeof(float) * (3 + 3), 
-                VertexElementFormat.Color, VertexElementMethod.Default, 
+                sizeof(float) * (3 + 3), 
+                VertexElementFormat.Color, 
                 VertexElementUsage.Color, 0),
 
             new VertexElement(
-                0, sizeof(float) * (3 + 3 + 1), 
+                sizeof(float) * (3 + 3 + 1), 
                 VertexElementFormat.Single,
-                VertexElementMethod.Default, VertexElementUsage.TextureCoordinate, 0),
+                VertexElementUsage.TextureCoordinate, 0),
         };
 
         // note, we cannot use sizeof, because it won't be a constant. Instead

@@ -54,19 +54,15 @@ namespace SpaceGame
 
             if (texture != null)
             {
-                globals.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = true;
-                globals.graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
+                globals.graphics.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
+                globals.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
 
                 globals.effects["billboardEffect"].Parameters["baseTexture"].SetValue(texture);
                 world = Matrix.CreateBillboard(Position, viewerPosition, Vector3.Up, globals.camera.cameraTarget);
                 globals.effects["billboardEffect"].Parameters["worldViewProj"].SetValueTranspose(world * globals.view * globals.proj);
                 globals.effects["billboardEffect"].Parameters["age"].SetValue((float)((BS_Radius / maxRadius) * (1 - BS_Radius / maxRadius) * (1 - BS_Radius / maxRadius) * 6.7));
-                globals.effects["billboardEffect"].Begin();
-                globals.effects["billboardEffect"].Techniques[0].Passes[0].Begin();
-                globals.effects["billboardEffect"].CommitChanges();
+                globals.effects["billboardEffect"].Techniques[0].Passes[0].Apply();
                 globals.quadRenderer.Render(Vector3.Zero, new Vector2(BS_Radius));
-                globals.effects["billboardEffect"].Techniques[0].Passes[0].End();
-                globals.effects["billboardEffect"].End();
 
 
                 if (remainingFlashTime >= 0 && maxRadius < 4000)
@@ -74,18 +70,14 @@ namespace SpaceGame
                     globals.effects["billboardEffect"].Parameters["baseTexture"].SetValue(globals.textures["Flash_White"]);
                     world = Matrix.CreateBillboard(Position, globals.camera.position, Vector3.Up, globals.camera.cameraTarget);
                     globals.effects["billboardEffect"].Parameters["age"].SetValue(1.0f);
-                    globals.effects["billboardEffect"].Begin();
-                    globals.effects["billboardEffect"].Techniques[0].Passes[0].Begin();
-                    globals.effects["billboardEffect"].CommitChanges();
+                    globals.effects["billboardEffect"].Techniques[0].Passes[0].Apply();
                     if (remainingFlashTime >= 0)
                         globals.quadRenderer.Render(Vector3.Zero, new Vector2(remainingFlashTime / 80) * globals.textures["Flash_White"].Width);
-                    globals.effects["billboardEffect"].Techniques[0].Passes[0].End();
-                    globals.effects["billboardEffect"].End();
                 }
 
 
-                globals.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = false;
-                globals.graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
+                globals.graphics.GraphicsDevice.BlendState = BlendState.Opaque;
+                globals.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
             }
         }
         public override RenderPriority RenderPriority { get { return RenderPriority.Shockwave; } }

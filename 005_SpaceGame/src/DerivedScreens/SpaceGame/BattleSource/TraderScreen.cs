@@ -280,13 +280,13 @@ namespace SpaceGame
                 if (globals.players[0].ship.weapons[pID].weapon!=null)
                     globals.players[0].ship.weapons[pID].weapon.curHighlightPower = 0.0f;
                 if (globals.players[0].ship.weapons[pID].maxAngle == globals.players[0].ship.weapons[pID].minAngle)
-                    globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_Weapon"], mountPos[pID], null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
+                    globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_Weapon"], mountPos[pID], null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
                 else
-                    globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_Turret"], mountPos[pID], null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
+                    globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_Turret"], mountPos[pID], null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
 
                 if (selectedMount == pID)
                 {
-                    globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_Selected"], mountPos[pID], null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
+                    globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_Selected"], mountPos[pID], null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
                     if (globals.players[0].ship.weapons[pID].weapon.type != -1 && globals.players[0].ship.weapons[pID].weapon.type != 2)
                     {
                         globals.players[0].ship.weapons[pID].weapon.curHighlightPower = 0.4f;
@@ -299,7 +299,7 @@ namespace SpaceGame
                             (int)Math.Round((double)project.Y - globals.textures["EquipmentSlot_PosMarker"].Height * globals.resizeFactor * 0.5f),
                             (int)Math.Round((double)globals.textures["EquipmentSlot_PosMarker"].Width * globals.resizeFactor),
                             (int)Math.Round((double)globals.textures["EquipmentSlot_PosMarker"].Height * globals.resizeFactor)),
-                            null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
+                            null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
                     }
                     globals.ForegroundBatch.DrawString(globals.Titillium40, globals.players[0].ship.weapons[pID].weapon.name,
                         new Vector2((float)posDesc.Left + (int)Math.Round(30f * globals.resizeFactor), (float)posDesc.Top + 13), new Color(Color.Gold, alpha), 0.0f, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
@@ -357,7 +357,7 @@ namespace SpaceGame
             }
             else
             {
-                globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_Locked"], mountPos[pID], null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
+                globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_Locked"], mountPos[pID], null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
             }
         }
 
@@ -366,11 +366,11 @@ namespace SpaceGame
         {
             if (globals.players[0].ship.systems.Count > pID)
             {
-                globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_System"], mountPos[pID], null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
+                globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_System"], mountPos[pID], null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
 
                 if (selectedMount == pID)
                 {
-                    globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_Selected"], mountPos[pID], null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
+                    globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_Selected"], mountPos[pID], null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
                     globals.ForegroundBatch.DrawString(globals.Titillium40, globals.players[0].ship.systems[pID].system.Name, new Vector2((float)posDesc.Left + (int)Math.Round(30f * globals.resizeFactor), (float)posDesc.Top + 13), new Color(Color.Gold, alpha), 0.0f, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
 
                     List<string> strings = Functions.formatString(globals.Titillium34, globals.players[0].ship.systems[pID].system.description, (int)Math.Round(540f * globals.resizeFactor));
@@ -384,7 +384,7 @@ namespace SpaceGame
             }
             else
             {
-                globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_Locked"], mountPos[pID], null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
+                globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_Locked"], mountPos[pID], null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
             }
 
         }
@@ -401,7 +401,7 @@ namespace SpaceGame
             if (globals.bloom != null)
                 globals.bloom.Draw(globals.gameTime);
 
-            globals.ForegroundBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
+            globals.ForegroundBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
 
             btnNextScreen.Draw();
             btnBackScreen.Draw();
@@ -414,16 +414,16 @@ namespace SpaceGame
                 globals.ForegroundBatch.DrawString(globals.GothamNights, Functions.getString("system_selection"), new Vector2((float)globals.TitleSafe4_3.Left, (float)globals.TitleSafe4_3.Top - 24f * globals.resizeFactor), new Color(Color.White, alpha), 0.0f, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
 
             if (selectedGroup == 0)
-                globals.ForegroundBatch.DrawString(globals.Titillium40, Functions.getString("weapon_switch"), new Vector2((float)globals.TitleSafe4_3.Left + globals.textures["Arrow_Left_w"].Width * 2 + 15, (float)globals.TitleSafe4_3.Bottom - (int)Math.Round(globals.textures["Arrow_Left_w"].Height * globals.resizeFactor)), new Color(192, 192, 192, alpha), 0.0f, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
+                globals.ForegroundBatch.DrawString(globals.Titillium40, Functions.getString("weapon_switch"), new Vector2((float)globals.TitleSafe4_3.Left + globals.textures["Arrow_Left_w"].Width * 2 + 15, (float)globals.TitleSafe4_3.Bottom - (int)Math.Round(globals.textures["Arrow_Left_w"].Height * globals.resizeFactor)), new Color(192, 192, 192, (int)alpha), 0.0f, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
             else if (selectedGroup == 1)
-                globals.ForegroundBatch.DrawString(globals.Titillium40, Functions.getString("system_switch"), new Vector2((float)globals.TitleSafe4_3.Left + globals.textures["Arrow_Left_w"].Width * 2 + 15, (float)globals.TitleSafe4_3.Bottom - (int)Math.Round(globals.textures["Arrow_Left_w"].Height * globals.resizeFactor)), new Color(192, 192, 192, alpha), 0.0f, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
+                globals.ForegroundBatch.DrawString(globals.Titillium40, Functions.getString("system_switch"), new Vector2((float)globals.TitleSafe4_3.Left + globals.textures["Arrow_Left_w"].Width * 2 + 15, (float)globals.TitleSafe4_3.Bottom - (int)Math.Round(globals.textures["Arrow_Left_w"].Height * globals.resizeFactor)), new Color(192, 192, 192, (int)alpha), 0.0f, Vector2.Zero, globals.resizeFactor, SpriteEffects.None, 0.5f);
 
 
-            globals.ForegroundBatch.Draw(globals.textures["Box1"], posDesc, null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
+            globals.ForegroundBatch.Draw(globals.textures["Box1"], posDesc, null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
             for (int i = 0; i < 8; i++)
             {
 
-                globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_BG"], mountPos[i], null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
+                globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_BG"], mountPos[i], null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
                 if (selectedGroup == 0)
                     DrawWeaponMount(i);
                 else
@@ -431,9 +431,9 @@ namespace SpaceGame
                 if (selectedMount == i)
                 {
                     if (selectionUp_Cooldown > 0)
-                        globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_ArrowUp"], mountPos[i], null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
+                        globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_ArrowUp"], mountPos[i], null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
                     if (selectionDown_Cooldown > 0)
-                        globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_ArrowDown"], mountPos[i], null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
+                        globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_ArrowDown"], mountPos[i], null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
                 }
             }
 

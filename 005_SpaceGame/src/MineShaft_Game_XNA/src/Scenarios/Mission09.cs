@@ -479,7 +479,7 @@ namespace SpaceGame.Scenarios
 
             }
 
-            if (destroyFinalWave != null && destroyFinalWave.state == Objective.ObjectiveState._CLOSED && globals.cutScene.state == CutScene.CutSceneState._none)
+            if (destroyFinalWave != null && destroyFinalWave.state == Objective.ObjectiveState._CLOSED && globals.cutScene.state == CutScene.CutSceneState.none)
             {
                 setMissionSuccess();
             }

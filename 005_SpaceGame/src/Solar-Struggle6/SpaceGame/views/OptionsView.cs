@@ -27,7 +27,7 @@ namespace SpaceGame
         private void readStrings(Languages pLanguage)
         {
             globals.strings.Clear();
-            string file = Path.Combine(StorageContainer.TitleLocation, "Content\\Strings\\" + pLanguage.ToString().ToLower() + ".txt");
+            string file = Path.Combine(StorageContainer.TitleLocation, "Content", "Strings", pLanguage.ToString().ToLower() + ".txt");
 
             string line;
             StreamReader sr = new StreamReader(file);

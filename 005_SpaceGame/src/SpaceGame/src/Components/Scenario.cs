@@ -173,6 +173,22 @@ namespace SpaceGame {
         }
 
         /// <summary>
+        /// Restarts the scenario and builds its level from the map named by mapFile: its light, asteroids, planets and nebulae.
+        /// Markers and ships stay in the map for the scenario to use.
+        /// </summary>
+        public virtual void load() {
+            reset();
+            map = globals.content.Load<MapCache>(mapFile);
+            lightDirection = Vector3.Transform(Vector3.Normalize(-new Vector3(100, 20, 70)), Matrix.CreateRotationY(MathHelper.ToRadians(map.LightAngle)));
+            foreach(var a in map.Asteroids)
+                addObject(new Asteroid(a.modelName, a.mTranslation, a.mRotation, a.mSpin, a.mSpeed, a.mScale.X));
+            foreach(var p in map.Planets)
+                addObject(new Planet(p.objectID, (PLANETS)p.planetId, p.mTranslation, p.mRotation, p.mScale, p.mSpin, p.mCloudSpin));
+            foreach(var n in map.Nebulars)
+                addObject(new Nebular(n.objectID, n.mTranslation, n.mScale, n.mDensity, true, n.mParticleSize, n.mTextureName, n.mMinDistance));
+        }
+
+        /// <summary>
         /// Is supposed to be called every frame in a scenario specific manner.
         /// </summary>
         public virtual void update() {
@@ -255,7 +271,7 @@ namespace SpaceGame {
         /// </summary>
         /// <param name="pPosition">The new position of the camera.</param>
         /// <param name="destinationRange">A specifies the minimum distance to destination position to stop the camera from interpolating. This prevents vectors from killing the thread while trying to normalize a null vector.</param>
-        public bool moveCamera(Vector3 pPosition, float pSpeed, float destinationRange) {
+        public bool moveCamera(Vector3 pPosition, float pSpeed, float destinationRange = 10f) {
             if(Vector3.Distance(globals.camera.position, pPosition) > destinationRange) {
                 globals.camera.position = Vector3.Lerp(globals.camera.position, pPosition, pSpeed * (float)globals.gameTime.ElapsedGameTime.TotalSeconds);
                 return false;

@@ -272,7 +272,7 @@ namespace SpaceGame
 
                 new Vector2(-right_offset + globals.TitleSafe.Right - (int)System.Math.Round((globals.Titillium40.MeasureString(desc).X + 30) * globals.resizeFactor), curpos.Y + 10 * globals.resizeFactor),
 
-                new Color((byte)192, (byte)192, (byte)192, 255), 
+                new Color(192, 192, 192, 255), 
                 0.0f, Vector2.Zero,
                 globals.resizeFactor, SpriteEffects.None, 0.5f);
         }

@@ -200,7 +200,6 @@ namespace SpaceGame.Scenarios
                         else
                         {
                             mesh.Effects[0].Parameters["AmbientLightColor"].SetValue(new Vector3(0.3f, 0.3f, 0.3f));
-                            mesh.Effects[0].CommitChanges();
                         }
 
                     setCameraPosition(map.GetMarkerByID("CS1_CamPosStart").mTranslation);

@@ -61,25 +61,21 @@ namespace SpaceGame {
             }
         }
         public override void draw() {
-            globals.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = true;
-            globals.graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
+            globals.graphics.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
+            globals.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
 
             globals.effects["billboardEffect"].Parameters["baseTexture"].SetValue(globals.textures["ArtifactGlow"]);
 
             world = Matrix.CreateBillboard(target.Position, globals.camera.position, Vector3.Up, globals.camera.cameraTarget);
             globals.effects["billboardEffect"].Parameters["worldViewProj"].SetValueTranspose(world * globals.view * globals.proj);
             globals.effects["billboardEffect"].Parameters["age"].SetValue(1);
-            globals.effects["billboardEffect"].Begin();
-            globals.effects["billboardEffect"].Techniques[0].Passes[0].Begin();
-            globals.effects["billboardEffect"].CommitChanges();
+            globals.effects["billboardEffect"].Techniques[0].Passes[0].Apply();
             globals.quadRenderer.Render(Vector3.Zero, new Vector2((glowSize + (float)globals.rand.NextDouble() * 0.1f)) * 1000.0f);
-            globals.effects["billboardEffect"].Techniques[0].Passes[0].End();
-            globals.effects["billboardEffect"].End();
-            globals.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = false;
-            globals.graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
+            globals.graphics.GraphicsDevice.BlendState = BlendState.Opaque;
+            globals.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
             screenCoord = globals.graphics.GraphicsDevice.Viewport.Project(target.Position, globals.proj, globals.view, Matrix.Identity);
             if(elapsedTime > 10000) {
-                globals.ForegroundBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                globals.ForegroundBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 globals.ForegroundBatch.Draw(globals.textures["Flash"], new Vector2(screenCoord.X, screenCoord.Y), null, Color.White, 0, new Vector2(globals.textures["Flash"].Width * 0.5f, globals.textures["Flash"].Height * 0.5f), explosionSize, SpriteEffects.None, 0);
                 globals.ForegroundBatch.End();
             }

@@ -12,6 +12,7 @@ namespace SpaceGame {
     class DeadSpaceship : GameObject {
         private Vector3 my_angular_velocity = Vector3.Zero;
         private Effect my_normal_mapping_effect;
+        private static readonly BlendState fade_blend = new BlendState { ColorSourceBlend = Blend.SourceAlpha, ColorDestinationBlend = Blend.InverseSourceColor, AlphaSourceBlend = Blend.One, AlphaDestinationBlend = Blend.One };
         private float my_fade_out_countdown = 5.0f, my_fade_out_countdown_duration = 5.0f;
         private float my_time_to_next_particle_emission;
 
@@ -46,13 +47,11 @@ namespace SpaceGame {
                     ((BasicEffect)mesh.Effects[0]).SpecularColor = globals.LightColor;
                     ((BasicEffect)mesh.Effects[0]).AmbientLightColor = globals.AmbientLightColor;
                     ((BasicEffect)mesh.Effects[0]).SpecularPower = 30;
-                    ((BasicEffect)mesh.Effects[0]).CommitChanges();
                 } else {
                     mesh.Effects[0].Parameters["LightColor"].SetValue(globals.LightColor);
                     mesh.Effects[0].Parameters["AmbientLightColor"].SetValue(globals.AmbientLightColor);
                     mesh.Effects[0].Parameters["Shininess"].SetValue(shininess);
                     mesh.Effects[0].Parameters["SpecularPower"].SetValue(specularPower);
-                    mesh.Effects[0].CommitChanges();
                 }
             }
         }
@@ -74,27 +73,18 @@ namespace SpaceGame {
                     my_normal_mapping_effect.Parameters["NormalMap"].SetValue(globals.textures["destroyedMetalNormalMap"]);
                     my_normal_mapping_effect.Parameters["Texture"].SetValue(globals.textures["destroyedMetalDiffuse"]);
                     my_normal_mapping_effect.Parameters["TextureScroll"].SetValue(new Vector2((float)(globals.gameTime.TotalGameTime.TotalSeconds) * 0.1f, 0));
-                    my_normal_mapping_effect.CommitChanges();
-                    my_normal_mapping_effect.Begin();
-                    device.RenderState.AlphaBlendEnable = true;
-                    device.RenderState.AlphaDestinationBlend = Blend.One;
-                    device.RenderState.DestinationBlend = Blend.InverseSourceColor;
-                    device.RenderState.AlphaSourceBlend = Blend.One;
-                    device.RenderState.SourceBlend = Blend.SourceAlpha;
-                    device.RenderState.DepthBufferWriteEnable = false;
+                    device.BlendState = fade_blend;
+                    device.DepthStencilState = DepthStencilState.DepthRead;
                     for(int i = 0; i < my_normal_mapping_effect.CurrentTechnique.Passes.Count; i++) {
-                        my_normal_mapping_effect.CurrentTechnique.Passes[i].Begin();
+                        my_normal_mapping_effect.CurrentTechnique.Passes[i].Apply();
 
                         for(int j = 0; j < mesh.MeshParts.Count; j++) {
                             ModelMeshPart i_part = mesh.MeshParts[j];
-                            device.VertexDeclaration = i_part.VertexDeclaration;
-                            device.Vertices[0].SetSource(mesh.VertexBuffer, i_part.StreamOffset, i_part.VertexStride);
-                            device.Indices = mesh.IndexBuffer;
-                            device.DrawIndexedPrimitives(PrimitiveType.TriangleList, i_part.BaseVertex, 0, i_part.NumVertices, i_part.StartIndex, i_part.PrimitiveCount);
+                            device.SetVertexBuffer(i_part.VertexBuffer);
+                            device.Indices = i_part.IndexBuffer;
+                            device.DrawIndexedPrimitives(PrimitiveType.TriangleList, i_part.VertexOffset, i_part.StartIndex, i_part.PrimitiveCount);
                         }
-                        my_normal_mapping_effect.CurrentTechnique.Passes[i].End();
                     }
-                    my_normal_mapping_effect.End();
                 }
             }
         }

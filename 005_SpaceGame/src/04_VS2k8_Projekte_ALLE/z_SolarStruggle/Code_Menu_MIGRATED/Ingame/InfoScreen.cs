@@ -48,7 +48,7 @@ namespace SpaceGame {
         private LayoutedText my_layouted_text;
 
         private float my_time;
-        private Color my_transition_transparency = Color.TransparentWhite;
+        private Color my_transition_transparency = new Color(Color.White, 0f);
         private TransitionDirection my_transition = TransitionDirection.Out;
         private float my_transition_time;
         private int my_button_draw_offset;

@@ -539,7 +539,7 @@ namespace SpaceGame.Scenarios
                 {
                     if (Vector3.Distance(militaryTransporter.Position, map.GetMarkerByID("MilitaryTransporterEscape").mTranslation) > 300)
                     {
-                        if ((globals.cutScene.state == CutScene.ShowingState._INACTIVE) && (!radio_artifact_played))
+                        if ((globals.cutScene.state == CutScene.CutSceneState.none) && (!radio_artifact_played))
                         {
                             this.militaryBase.playRadioMessage("story_save_artifact", true);
                             this.radio_artifact_played = true;
@@ -796,7 +796,7 @@ namespace SpaceGame.Scenarios
             if (destroyKonsortiumBattleship != null)
             {
                 #region Ende
-                if ((destroyKonsortiumBattleship.state == Objective.ObjectiveState._CLOSED)&&(globals.cutScene.state == CutScene.ShowingState._INACTIVE))
+                if ((destroyKonsortiumBattleship.state == Objective.ObjectiveState._CLOSED)&&(globals.cutScene.state == CutScene.CutSceneState.none))
                 {
                     setMissionSuccess();
                 }

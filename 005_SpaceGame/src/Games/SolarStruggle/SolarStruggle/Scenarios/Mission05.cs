@@ -383,7 +383,7 @@ namespace SpaceGame.Scenarios{
                 {
                     if (outlawRescue[i].isAlive && outlawRescue[i].isActive)
                     {
-                        if (outlawRescue[i].Position.Y < 0 && globals.cutScene.state == MGCipher.CutScene.CutSceneStates._CLOSED)
+                        if (outlawRescue[i].Position.Y < 0 && globals.cutScene.state == CutScene.CutSceneState.none)
                         {
                             outlawRescue[i].Collidable.CollisionCategory = SolarStruggle.col.eCollisionCategory.All;
                             outlawRescue[i].Position += new Vector3(0, 1, 0);
@@ -515,7 +515,7 @@ namespace SpaceGame.Scenarios{
                 }
             }
 
-            if (destroyTransporters != null && destroyTransporters.state == Objective.ObjectiveState._CLOSED && globals.cutScene.state == MGCipher.CutScene.CutSceneStates._CLOSED){
+            if (destroyTransporters != null && destroyTransporters.state == Objective.ObjectiveState._CLOSED && globals.cutScene.state == CutScene.CutSceneState.none){
                 setMissionSuccess();
             }
 

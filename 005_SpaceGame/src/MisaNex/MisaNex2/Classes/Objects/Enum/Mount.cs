@@ -101,7 +101,7 @@ namespace SpaceGame
         /// </summary>
         public void draw()
         {
-            if (weapon.type != WeaponTypes._None)
+            if (weapon.type != (int)WeaponTypes._None)
             {
                 drawTurretBase();
                 drawTurret();
@@ -121,7 +121,7 @@ namespace SpaceGame
         {
             weapon = pWeapon;
 
-            if (pWeapon.type == WeaponTypes.Missile_Unguided || pWeapon.type == WeaponTypes.Missile_Guided || pWeapon.type == WeaponTypes.Torpedo)
+            if (pWeapon.type == (int)WeaponTypes.Missile_Unguided || pWeapon.type == (int)WeaponTypes.Missile_Guided || pWeapon.type == (int)WeaponTypes.Torpedo)
             {
                 trigger = WeaponMount._Secondary;
             }
@@ -141,7 +141,7 @@ namespace SpaceGame
         public void mountWeapon2(Weapon pWeapon)
         {
             weapon2 = pWeapon;
-            if (pWeapon.type == WeaponTypes.Missile_Unguided || pWeapon.type == WeaponTypes.Missile_Guided || pWeapon.type == WeaponTypes.Torpedo)
+            if (pWeapon.type == (int)WeaponTypes.Missile_Unguided || pWeapon.type == (int)WeaponTypes.Missile_Guided || pWeapon.type == (int)WeaponTypes.Torpedo)
             {
                 trigger = WeaponMount._Secondary;
             }
@@ -259,7 +259,7 @@ namespace SpaceGame
                 my_turret_base_transforms = new Matrix[ TurretBaseModel.Bones.Count ];
                 TurretBaseModel.CopyAbsoluteBoneTransformsTo( my_turret_base_transforms );
 
-                my_cloned_turret_base_effect = TurretBaseModel.Meshes[ 0 ].Effects[ 0 ].Clone( globals.graphics.GraphicsDevice );
+                my_cloned_turret_base_effect = TurretBaseModel.Meshes[ 0 ].Effects[ 0 ].Clone();
                 my_cloned_turret_base_effect.Parameters[ "LightColor" ].SetValue( globals.LightColor );
                 my_cloned_turret_base_effect.Parameters[ "AmbientLightColor" ].SetValue( globals.AmbientLightColor );
                 my_cloned_turret_base_effect.Parameters[ "Shininess" ].SetValue( 0.6f );
@@ -279,7 +279,7 @@ namespace SpaceGame
                 my_turret_transforms = new Matrix[ TurretModel.Bones.Count ];
                 TurretModel.CopyAbsoluteBoneTransformsTo( my_turret_transforms );
 
-                my_cloned_turret_effect = TurretModel.Meshes[ 0 ].Effects[ 0 ].Clone( globals.graphics.GraphicsDevice );
+                my_cloned_turret_effect = TurretModel.Meshes[ 0 ].Effects[ 0 ].Clone();
                 my_cloned_turret_effect.Parameters[ "LightColor" ].SetValue( globals.LightColor );
                 my_cloned_turret_effect.Parameters[ "AmbientLightColor" ].SetValue( globals.AmbientLightColor );
                 my_cloned_turret_effect.Parameters[ "Shininess" ].SetValue( 0.6f );

@@ -655,7 +655,7 @@ namespace SpaceGame.Scenarios
             #region Mission Success
             if (surviveFinalWave != null && surviveFinalWave.state == Objective.ObjectiveState._CLOSED)
             {
-                if (globals.cutScene.state == SpaceGame.cutScene.CutSceneState._STOPPED)
+                if (globals.cutScene.state == CutScene.CutSceneState.stopped)
                     setMissionSuccess();
             }
             #endregion

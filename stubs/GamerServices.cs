@@ -117,6 +117,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         AtMenu,
         Loading,
         PausedInCampaign,
+        Mission,
         ViewingTitleScreen
     }
 

@@ -11,6 +11,10 @@ namespace SpaceGame
       public const int _isRunning = 1;
       public const int _isHiding = 2;
       public const int _Hidden = 3;
+      // the names the derived screens give these states
+      public static class State { public const int TRANSITIN = _isShowing, RUNNING = _isRunning, TRANSITOUT = _isHiding; }
+      public static class States { public const int Opening = _isShowing, TransitionIn = _isShowing, Normal = _isRunning, Closing = _isHiding, TransitionOut = _isHiding, Ended = _Hidden; }
+      public static class Status { public const int Init = _isShowing, Active = _isRunning, Uninit = _Hidden; }
 
       public int state;
       public byte alpha;

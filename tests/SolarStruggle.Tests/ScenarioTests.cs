@@ -14,6 +14,8 @@ using Xunit;
 
 namespace SolarStruggle.Tests
 {
+    // Runs apart from the other tests that set the game's globals (WeaponTests sets globals.gameTime).
+    [Collection("GraphicsDevice")]
     public class ScenarioTests
     {
         readonly SpaceShip playerShip = Ship(Vector3.Zero);
@@ -214,6 +216,7 @@ namespace SolarStruggle.Tests
                 .Invoke(null, new object[] { Path.Combine(AppContext.BaseDirectory, "TestContent", "Maps", "scenario.xnb"), map });
             globals.content = new JadeContentManager(new GameServiceContainer());
             globals.counter = new Counter(null);
+            globals.players.Clear();
             MapScenario scenario = new MapScenario(@"TestContent\Maps\scenario");
             globals.scenario = scenario;
             scenario.objectives.Add(new Objective_None("old", true, Vector3.Zero));

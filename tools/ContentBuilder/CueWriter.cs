@@ -23,8 +23,8 @@ static class CueWriter
 		Cues.Add((Path.GetFileName(path), category));
 		string dir = Path.GetDirectoryName(path);
 		File.WriteAllBytes(Path.Combine(dir, "space.xgs"), Settings());
-		File.WriteAllBytes(Path.Combine(dir, "Wave Bank.xwb"), WaveBank("Wave Bank"));
-		File.WriteAllBytes(Path.Combine(dir, "Wave Bank Music.xwb"), WaveBank("Wave Bank Music"));
+		File.WriteAllBytes(Path.Combine(dir, "Wave Bank.xwb"), WaveBank("Wave Bank", 1));
+		File.WriteAllBytes(Path.Combine(dir, "Wave Bank Music.xwb"), WaveBank("Wave Bank Music", 0));
 		File.WriteAllBytes(Path.Combine(dir, "Sound Bank.xsb"), SoundBank());
 	}
 
@@ -72,7 +72,7 @@ static class CueWriter
 	}
 
 	// 0.1 s of 16-bit mono silence at 8000 Hz
-	static byte[] WaveBank(string name)
+	static byte[] WaveBank(string name, int entries)
 	{
 		const int dataAt = 4 + 4 + 4 + 5 * 8, metaAt = dataAt + 5 * 4 + 64, playAt = metaAt + 24, length = 1600;
 		int format = (1 << 2) | (8000 << 5) | (2 << 23) | (1 << 31);
@@ -80,14 +80,17 @@ static class CueWriter
 		{
 			w.Write(Encoding.ASCII.GetBytes("WBND")); w.Write(46); w.Write(44);
 			w.Write(dataAt); w.Write(metaAt - dataAt);
-			w.Write(metaAt); w.Write(24);
+			w.Write(metaAt); w.Write(24 * entries);
 			w.Write(0); w.Write(0);
 			w.Write(0); w.Write(0);
-			w.Write(playAt); w.Write(length);
-			w.Write(0); w.Write(1); w.Write(Encoding.ASCII.GetBytes(name.PadRight(64, '\0')));
+			w.Write(playAt); w.Write(length * entries);
+			w.Write(0); w.Write(entries); w.Write(Encoding.ASCII.GetBytes(name.PadRight(64, '\0')));
 			w.Write(24); w.Write(64); w.Write(4);
-			w.Write(0); w.Write(format); w.Write(0); w.Write(length); w.Write(0); w.Write(0);
-			w.Write(new byte[length]);
+			for (int i = 0; i < entries; i++)
+			{
+				w.Write(0); w.Write(format); w.Write(0); w.Write(length); w.Write(0); w.Write(0);
+				w.Write(new byte[length]);
+			}
 		});
 	}
 

@@ -4,11 +4,13 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 
-// Models as MonoGame's ModelReader reads them: a root bone with one child bone that carries the one mesh,
+// Models as MonoGame's ModelReader reads them: a root bone whose first child bone carries the one mesh (its other
+// children, without meshes, are the mount points the game finds by name),
 // one mesh part (position, normal, texture coordinate), whose vertex buffer, index buffer and effect are
 // shared resources (the vertex buffer reads its declaration raw, by the listed VertexDeclarationReader). The effect holds what the ships', turrets' and weapons' drawing code sets and draws the
 // mesh lit in one flat colour.
-// Args: a shape (see Shape), then an optional colour RRGGBBAA.
+// Args: a shape (see Shape), then an optional colour RRGGBBAA and an optional `bones=<name>@x,y,z;<name>@x,y,z;...`
+// (the extra bones, translated by x,y,z from the root).
 static class ModelWriter
 {
 	static readonly string[] Readers =
@@ -28,26 +30,32 @@ static class ModelWriter
 	public static void Write(string path, string[] args)
 	{
 		var (vertices, indices, radius) = Shape(args);
-		string color = args.Length > ShapeArgs(args[0]) + 1 ? args[ShapeArgs(args[0]) + 1] : "C0C0C0FF";
+		string color = args.Skip(ShapeArgs(args[0]) + 1).FirstOrDefault(a => !a.StartsWith("bones=")) ?? "C0C0C0FF";
+		var bones = args.Where(a => a.StartsWith("bones=")).SelectMany(a => a.Substring(6).Split(';')).Select(b => b.Split('@'))
+			.Select(b => (b[0], b[1].Split(',').Select(c => float.Parse(c, CultureInfo.InvariantCulture)).ToArray())).ToList();
 		byte[] effect = EffectWriter.Build(EffectArgs.Append("base=" + color).ToArray());
 		string name = Path.GetFileName(path);
 		Xnb.Write(path + ".xnb", Readers, 3, w =>
 		{
 			Xnb.Write7Bit(w, 1);
-			w.Write(2u);
-			foreach (string bone in new[] { "Root", name })
+			w.Write((uint)bones.Count + 2);
+			foreach (var (bone, at) in new[] { ("Root", new float[3]), (name, new float[3]) }.Concat(bones))
 			{
 				Xnb.Write7Bit(w, 2);
 				w.Write(bone);
 				for (int i = 0; i < 16; i++)
-					w.Write(i % 5 == 0 ? 1f : 0f);
+					w.Write(i % 5 == 0 ? 1f : i >= 12 ? at[i - 12] : 0f);
 			}
-			// Bone references are 1-based bytes (0 is none): the root's child, then the mesh bone's parent.
+			// Bone references are 1-based bytes (0 is none): the root's children, then each child's parent.
 			w.Write((byte)0);
-			w.Write(1u);
-			w.Write((byte)2);
-			w.Write((byte)1);
-			w.Write(0u);
+			w.Write((uint)bones.Count + 1);
+			for (int i = 0; i <= bones.Count; i++)
+				w.Write((byte)(i + 2));
+			for (int i = 0; i <= bones.Count; i++)
+			{
+				w.Write((byte)1);
+				w.Write(0u);
+			}
 			w.Write(1);
 			Xnb.Write7Bit(w, 2);
 			w.Write(name);

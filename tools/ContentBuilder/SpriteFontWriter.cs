@@ -4,8 +4,8 @@ using System.IO;
 using StbTrueTypeSharp;
 
 // A SpriteFont as MonoGame's SpriteFontReader reads it, rasterised from DejaVu Sans.
-// Args: the em size in pixels. Characters: printable ASCII, Latin-1, dashes, quotes, ellipsis, euro;
-// '?' stands for the rest.
+// Args: the em size in pixels, optionally the spacing. Characters: printable ASCII, Latin-1,
+// dashes, quotes, ellipsis, euro; '?' stands for the rest.
 static class SpriteFontWriter
 {
 	const string FontFile = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
@@ -78,7 +78,7 @@ static class SpriteFontWriter
 			foreach (char c in chars)
 				w.Write(c);
 			w.Write(lineSpacing);
-			w.Write(0f);
+			w.Write(args.Length > 1 ? float.Parse(args[1]) : 0f);
 			Xnb.Write7Bit(w, 7);
 			w.Write(chars.Count);
 			foreach (var b in boxes)

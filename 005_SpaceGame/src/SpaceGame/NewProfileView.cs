@@ -34,7 +34,7 @@ namespace SpaceGame
                 globals.input_mediator.MasterPlayer = PlayerIndex.One;
                 globals.playerIndex = PlayerIndex.One;
 
-                string profile_path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Solar Struggle/config.ini";
+                string profile_path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify) + "/Solar Struggle/config.ini";
                 MainScreen_PC.ShowMainScreenInState(MainScreen_PC.MainScreenState.Menu);
                 globals.storage_manager.ReselectStorageDevice(false, globals.playerIndex);
                 globals.players[0].AsyncSaveData();

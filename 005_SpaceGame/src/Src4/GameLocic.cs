@@ -124,7 +124,7 @@ namespace SpaceGame
         public GameLocic() {
             my_is_game_object_update_enabled = true;
             device_selection_timeout = 100;
-            Content = globals.content = new ContentManager(Services);
+            Content = globals.content = new ZalnoVia.XnaUtilities.JadeContentManager(Services);
             globals.graphics = new GraphicsDeviceManager(this);
 
             globals.SupportedDisplayModes = new List<DisplayMode>();
@@ -1583,9 +1583,9 @@ namespace SpaceGame
             string temp;
             // Config file in absolute path
             string config_path = Environment.GetFolderPath(
-                Environment.SpecialFolder.ApplicationData) + @"/Solar Struggle/config.ini";
+                Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify) + @"/Solar Struggle/config.ini";
 			string config_path_debug = Environment.GetFolderPath(
-				Environment.SpecialFolder.ApplicationData) + @"/Solar Struggle/debugcfg.ini";
+				Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify) + @"/Solar Struggle/debugcfg.ini";
 
             // Open config file
             StreamReader reader;
@@ -1733,7 +1733,7 @@ namespace SpaceGame
             for (int i = 0; i < pixels.Length; i++)
                 pixels[i].A = 255; // the back buffer is saved without alpha
             resTexture.SetData(pixels);
-            string screenshots_dir = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures), "SolarStruggle Screenshots");
+            string screenshots_dir = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures, Environment.SpecialFolderOption.DoNotVerify), "SolarStruggle Screenshots");
             if (!System.IO.Directory.Exists(screenshots_dir))
                 System.IO.Directory.CreateDirectory(screenshots_dir);
             

@@ -108,7 +108,7 @@ namespace SpaceGame
             }
         }
 
-        public void AddLine(Vector2 from, Vector2 to, Color color, float lifetime)
+        public void AddLine(Vector2 from, Vector2 to, Color color, float lifetime = 0)
         {
             if (FreeLines.Count == 0)
             {
@@ -141,7 +141,7 @@ namespace SpaceGame
             AddCircle(new Vector3(center.X, 0, center.Y), radius, color, lifetime);
         }
 
-        public void AddCircle(Vector3 center, float radius, Color color, float lifetime) 
+        public void AddCircle(Vector3 center, float radius, Color color, float lifetime = 0) 
         {
             AddCircleSegment(center, radius, 0, (float)Math.PI * 2, color, lifetime);
         }
@@ -175,7 +175,7 @@ namespace SpaceGame
             }
         }
 
-        public void AddSphere(Vector3 center, float radius, Color color, float lifetime) 
+        public void AddSphere(Vector3 center, float radius, Color color, float lifetime = 0) 
         {
             float begin_angle = 0;
             float end_angle = (float)Math.PI * 2;
@@ -290,7 +290,7 @@ namespace SpaceGame
         }
 
 
-        public void AddCross(Vector3 pos, Color color, float width, float lifetime)
+        public void AddCross(Vector3 pos, Color color, float width, float lifetime = 0)
         {
 	        Vector3 left = new Vector3(pos.X - width, pos.Y, pos.Z);
 	        Vector3 right = new Vector3(pos.X + width, pos.Y, pos.Z);

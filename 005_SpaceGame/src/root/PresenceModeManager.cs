@@ -44,6 +44,8 @@ namespace SpaceGame {
             }
         }
 
+        public enum MissionState { _Mission = (int)GamerPresenceMode.Mission }
+
         public struct PresenceMode {
             public GamerPresenceMode mode;
             public int value;

@@ -66,9 +66,9 @@ namespace SpaceGame
             btnBackScreen.Click += new Button.ButtonClickedListener(ClickPrevScreen);
             btnNextScreen = new Button(new Rectangle(posFiregroups.X + posFiregroups.Width - 147, posFiregroups.Y + posFiregroups.Height + 5, 145, 40), Functions.getString("common_next"), globals.textures["MainMenu_Selection"], globals.textures["MainMenu_Selection2"], null);
             btnNextScreen.Click += new Button.ButtonClickedListener(ClickNextScreen);
-            btnPrevWeapon = new Button(new Rectangle(globals.TitleSafe4_3.Left, globals.TitleSafe4_3.Bottom - (int)Math.Round(globals.textures["Arrow_Left_w"].Height * globals.resizeFactor), (int)Math.Round(globals.textures["Arrow_Left_w"].Width * 1), (int)Math.Round(globals.textures["Arrow_Left_w"].Height * 1)), "", globals.textures["Arrow_Left_w"], globals.textures["Arrow_Left_c"], null);
+            btnPrevWeapon = new Button(new Rectangle(globals.TitleSafe4_3.Left, globals.TitleSafe4_3.Bottom - (int)Math.Round(globals.textures["Arrow_Left_w"].Height * globals.resizeFactor), (int)Math.Round(globals.textures["Arrow_Left_w"].Width * 1f), (int)Math.Round(globals.textures["Arrow_Left_w"].Height * 1f)), "", globals.textures["Arrow_Left_w"], globals.textures["Arrow_Left_c"], null);
             btnPrevWeapon.Click += new Button.ButtonClickedListener(ClickPrevWeapon);
-            btnNextWeapon = new Button(new Rectangle(globals.TitleSafe4_3.Left + globals.textures["Arrow_Right_w"].Width + 1, globals.TitleSafe4_3.Bottom - (int)Math.Round(globals.textures["Arrow_Right_w"].Height * globals.resizeFactor), (int)Math.Round(globals.textures["Arrow_Right_w"].Width * 1), (int)Math.Round(globals.textures["Arrow_Right_w"].Height * 1)), "", globals.textures["Arrow_Right_w"], globals.textures["Arrow_Right_c"], null);
+            btnNextWeapon = new Button(new Rectangle(globals.TitleSafe4_3.Left + globals.textures["Arrow_Right_w"].Width + 1, globals.TitleSafe4_3.Bottom - (int)Math.Round(globals.textures["Arrow_Right_w"].Height * globals.resizeFactor), (int)Math.Round(globals.textures["Arrow_Right_w"].Width * 1f), (int)Math.Round(globals.textures["Arrow_Right_w"].Height * 1f)), "", globals.textures["Arrow_Right_w"], globals.textures["Arrow_Right_c"], null);
             btnNextWeapon.Click += new Button.ButtonClickedListener(ClickNextWeapon);
         }
 

@@ -27,6 +27,7 @@ namespace SpaceGame
         private SpaceShip aiTarget;
         public List<Target> targets = new List<Target>();
         public int behaviour;
+        public const int BEHAVIOUR_NONE = -1;
         public Vector3 destination;
         private float distance;
         private bool isEvading;

@@ -30,7 +30,7 @@ namespace SpaceGame
             screenCoord.Y = (int)(globals.resY * 0.5f);
 
             SpaceShip myShip = globals.players[0].ship;
-            AimedShip myAimedShip = globals.players[0].aimedShip;
+            SpaceShip myAimedShip = globals.players[0].aimedShip;
 
             // Speed indicator
             Rectangle source;

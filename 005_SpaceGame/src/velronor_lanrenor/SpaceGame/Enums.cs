@@ -135,4 +135,25 @@ namespace SpaceGame
     {
         public const int Showing = GameScreen._isShowing, Shown = GameScreen._isRunning, Hiding = GameScreen._isHiding;
     }
+
+    // BattleScreen's name for a mission that is not yet won or lost
+    public static class MissionState
+    {
+        public const globals.MissionState running = globals.MissionState._Unresolved;
+    }
+
+    // the values of AIBehaviour.behaviour the scenarios name (setFlee sets 5)
+    public enum AIBehaviours
+    {
+        FLEE = 5,
+    }
+
+    // the factions of SpaceShip.faction: the player's side is 1, the enemy 2
+    public static class Characterizations
+    {
+        public enum Friendlyness
+        {
+            Unfriendly = 2,
+        }
+    }
 }

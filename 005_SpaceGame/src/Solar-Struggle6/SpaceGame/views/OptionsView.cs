@@ -298,7 +298,7 @@ namespace SpaceGame
         {
             globals.players[0].AsyncSaveData();
 
-            string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "/Solar Struggle/" + "config" + ".ini";
+            string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData, System.Environment.SpecialFolderOption.DoNotVerify) + "/Solar Struggle/" + "config" + ".ini";
             System.IO.StreamWriter fs = new System.IO.StreamWriter(path);
             fs.WriteLine(globals.language);
             fs.WriteLine(globals.resX);

@@ -13,7 +13,7 @@ using KeyNotFoundException = System.Collections.Generic.KeyNotFoundException;
 
 namespace SpaceGame {
     public class InfoScreen {
-        public enum Choice { Accept, Cancel, Dismiss, }
+        public enum Choice { Accept, Cancel, Dismiss, _ACCEPT = Accept, BtnOk = Accept, }
 
         private enum DisplayMode { Accept, AcceptCancel, AcceptDismiss, AcceptCancelDismiss }
 

@@ -99,7 +99,6 @@ namespace SpaceGame
          else
             return false;
 
-         globals.audioManager.Play3DCue("Missile", ship);
          createProjectile(QuadBatchTexture.Bullet, false, Position, rotation, velocity + ship.CurVel, ship, curAmmo, damage,
             Color.White.ToVector3(), Vector3.One, lifeTime, turnSpeed, ship.curTarget, time_offset);
          return true;

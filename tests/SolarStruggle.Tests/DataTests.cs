@@ -9,6 +9,8 @@ using Xunit;
 
 namespace SolarStruggle.Tests
 {
+    // MonoGame keeps one MapReader, which holds the map it reads: maps load one at a time.
+    [Collection("GraphicsDevice")]
     public class DataTests
     {
         static MapCache SampleMap()

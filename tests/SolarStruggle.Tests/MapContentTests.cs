@@ -12,6 +12,7 @@ using ZalnoVia.XnaUtilities;
 
 namespace SolarStruggle.Tests
 {
+	[Collection("GraphicsDevice")]
 	public class MapContentTests
 	{
 		static string Src([CallerFilePath] string file = "")

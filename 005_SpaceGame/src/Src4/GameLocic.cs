@@ -804,6 +804,7 @@ namespace SpaceGame
 			
 			globals.textures.Add("Waypoint_Marker", globals.content.Load<Texture2D>(@"Content\Textures\waypoint_marker"));
 			globals.textures.Add("CollisionWarner", globals.content.Load<Texture2D>(@"Content\Textures\CollisionWarner"));
+			globals.textures.Add("Config", globals.content.Load<Texture2D>(@"Content\Textures\config"));
 			globals.textures.Add("Nebular_Orange_Dusty", globals.content.Load<Texture2D>(@"Content\Textures\Nebular_Orange_Dusty"));
 
 			globals.textures.Add("Options_Bar_Border", globals.content.Load<Texture2D>(@"Content\Textures\options_bar_border"));

@@ -1,17 +1,15 @@
 namespace SpaceGame {
     #region Using Statements
 
-    using System;
     using Microsoft.Xna.Framework;
-    using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Content;
 
     #endregion Using Statements
 
     /// <summary>
-    /// Blue sparks where a shot hits a shield.
+    /// Blue sparks where a shot hits a shield: the sparks in blue.
     /// </summary>
-    class BlueSparkParticleSystem : ParticleSystem {
+    class BlueSparkParticleSystem : SparkParticleSystem {
         #region Methods
         # pragma warning disable 1591
 
@@ -20,40 +18,12 @@ namespace SpaceGame {
 
 
         protected override void InitializeSettings(ParticleSettings settings) {
-            settings.TextureName = "Content/Textures/spark";
-
-            settings.MaxParticles = 5000;
-
-            settings.Duration = TimeSpan.FromSeconds(.25);
-
-            settings.MinHorizontalVelocity = -50;
-            settings.MaxHorizontalVelocity = 50;
-
-            settings.MinVerticalVelocity = -50;
-            settings.MaxVerticalVelocity = 50;
-
-            settings.EmitterVelocitySensitivity = 1f;
-
-            settings.EndVelocity = 1;
+            base.InitializeSettings(settings);
 
             settings.MinColor = Color.LightBlue;
             settings.MaxColor = Color.DeepSkyBlue;
-
-            settings.MinRotateSpeed = 0;
-            settings.MaxRotateSpeed = 0;
-
-            settings.MinStartSize = 3;
-            settings.MaxStartSize = 3;
-            settings.MinEndSize = 3;
-            settings.MaxEndSize = 3;
-
-            settings.SourceBlend = Blend.SourceAlpha;
-            settings.DestinationBlend = Blend.One;
-
         }
         # pragma warning restore 1591
         #endregion Methods
-
-
     }
 }

@@ -1086,7 +1086,7 @@ namespace SpaceGame
                     globals.lensFlare.Projection = globals.proj;
                     // Fill the audio listener parameters
                     globals.audioManager.Listener.Position = globals.camera.position;
-                    globals.audioManager.Listener.Forward = globals.camera.Forward;
+                    globals.audioManager.Listener.Forward = globals.camera.Forward == Vector3.Zero ? Vector3.Forward : Vector3.Normalize(globals.camera.Forward); // MonoGame's Cue.Apply3D pans by it and wants a unit vector
                     globals.audioManager.Listener.Up = globals.camera.Up;
                     globals.audioManager.Listener.Velocity = globals.camera.Velocity;
 

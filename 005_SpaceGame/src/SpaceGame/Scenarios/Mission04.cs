@@ -208,7 +208,7 @@ namespace SpaceGame.Scenarios
 
             // mission 4 step 1
             #region objective1
-            if (damageTransporters.state == Objective.ObjectiveState._ADDED)
+            if (damageTransporters.state == Objective.ObjectiveState._ADDED || damageTransporters.state == Objective.ObjectiveState._UNRESOLVED)
             {
                 switch (curStep)
                 {

@@ -82,7 +82,7 @@ namespace SpaceGame.Scenarios
             destroyWave1 = new Objective_Destroy(Functions.getString("mission06_objective1"), true, wave1Targets);
             destroyWave1.Success += new Objective.ObjectiveSuccessListener(OnChasersDestroyed);
             objectives.Add(destroyWave1);
-            destroyWave1.state = Objective.ObjectiveState._ADDED;
+            destroyWave1.state = Objective.ObjectiveState._UNRESOLVED;
             konsortiumChasersBoss.aiBehaviour.setDestroyTarget(escapingScout, WeaponTypes.Primary);
 		}
 
@@ -636,7 +636,7 @@ namespace SpaceGame.Scenarios
             protectScout = new Objective_Survive(Functions.getString("mission06_objective2"), true, 3 * 60 * 1000);
             protectScout.Success += new Objective.ObjectiveSuccessListener(OnScoutProtected);
             objectives.Add(protectScout);
-            protectScout.state = Objective.ObjectiveState._ADDED;
+            protectScout.state = Objective.ObjectiveState._UNRESOLVED;
         }
 
         public void OnScoutProtected(object sender, EventArgs args)
@@ -647,7 +647,7 @@ namespace SpaceGame.Scenarios
             gotoEscapePoint = new Objective_None(Functions.getString("mission06_objective3"), true, map.GetMarkerByID("EscapePoint").mTranslation);
             gotoEscapePoint.Success += new Objective.ObjectiveSuccessListener(OnEscapePointReached);
             objectives.Add(gotoEscapePoint);
-            gotoEscapePoint.state = Objective.ObjectiveState._ADDED;
+            gotoEscapePoint.state = Objective.ObjectiveState._UNRESOLVED;
         }
 
         public void OnEscapePointReached(object sender, EventArgs args)

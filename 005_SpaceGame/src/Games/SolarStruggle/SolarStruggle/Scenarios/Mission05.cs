@@ -69,7 +69,7 @@ namespace SpaceGame.Scenarios{
             //init objectives
             destroyFirstDefense = new Objective_Destroy(Functions.getString("mission05_objective1"), true, outlawsFirstDefense);
             objectives.Add(destroyFirstDefense);
-            destroyFirstDefense.state = Objective.ObjectiveState._ADDED;
+            destroyFirstDefense.state = Objective.ObjectiveState._UNRESOLVED;
             destroyFirstDefense.Success += new Objective.ObjectiveSuccessListener(OnFirstDefenseDestroyed);
             levelSize = 50000;
             globals.collisionManager.CreateGrid(levelSize);

@@ -134,13 +134,15 @@ namespace SolarStruggle.Tests
 			Assert.Equal("ace", globals.players[0].my_player_data.name);
 		}
 
-		// A config folder as GameLocic.readConfig writes it on a first start, but windowed: without a window manager SDL cannot go full screen.
+		// A config folder as GameLocic.readConfig writes it on a first start, but windowed (without a window manager SDL
+		// cannot go full screen) and without multisampling (whose sample table Mesa's llvmpipe on arm64 can place out of
+		// its shaders' reach beside .NET's large address reservation, a native crash)
 		static string NewConfig()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "solarstruggle-start-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(dir, "Solar Struggle"));
 			File.WriteAllLines(Path.Combine(dir, "Solar Struggle", "config.ini"),
-				new[] { "English", "1024", "768", "1.33", "False", "True", "True", "True", "True", "True", "NoProfile" });
+				new[] { "English", "1024", "768", "1.33", "False", "False", "True", "True", "True", "True", "NoProfile" });
 			return dir;
 		}
 

@@ -259,7 +259,7 @@ namespace SpaceGame.Scenarios
 			
 			destroyFirstKonsortiumWave = new Objective_Destroy ( Functions.getString( "mission11_objective1" ), true, konsoritiumFirstWave );
 			objectives.Add ( destroyFirstKonsortiumWave );
-			destroyFirstKonsortiumWave.state = Objective.ObjectiveState._ADDED;
+			destroyFirstKonsortiumWave.state = Objective.ObjectiveState._UNRESOLVED;
 			
 			base.begin ();
 		}

@@ -109,10 +109,9 @@ namespace SpaceGame
             else if (highlighted && my_texture_selected != null)
                 texture = my_texture_selected;
 
-            // in front of what the screen drew before at the same depth (XNA kept the drawing order
-            // of equal depths, MonoGame's back to front sorting does not), and behind the text
+            // behind the text also when the screen sorts back to front
             if (texture != null)
-                globals.ForegroundBatch.Draw(texture, my_rectangle, null, Color.White, 0f, Vector2.Zero, my_effects, my_layer_depth - 0.001f);
+                globals.ForegroundBatch.Draw(texture, my_rectangle, null, Color.White, 0f, Vector2.Zero, my_effects, Math.Min(1f, my_layer_depth + 0.01f));
 
             if (string.IsNullOrEmpty(my_text))
                 return;
@@ -121,7 +120,7 @@ namespace SpaceGame
             if (highlighted)
                 scale *= 1f + 0.03f * (float)Math.Sin(my_pulse_time * 6f);
             Vector2 center = new Vector2(my_rectangle.Center.X, my_rectangle.Center.Y);
-            globals.ForegroundBatch.DrawString(myFont, my_text, center, highlighted ? Color.Gold : Color.Silver, 0f, size * 0.5f, scale, SpriteEffects.None, my_layer_depth - 0.002f);
+            globals.ForegroundBatch.DrawString(myFont, my_text, center, highlighted ? Color.Gold : Color.Silver, 0f, size * 0.5f, scale, SpriteEffects.None, my_layer_depth);
         }
     }
 }

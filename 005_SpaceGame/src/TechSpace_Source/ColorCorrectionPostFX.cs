@@ -58,7 +58,10 @@ namespace SpaceGame
             {
 
                 if (resolveData.Length != globals.graphics.GraphicsDevice.PresentationParameters.BackBufferWidth * globals.graphics.GraphicsDevice.PresentationParameters.BackBufferHeight)
+                {
+                    resolveTarget.Dispose();
                     LoadContent(); // the back buffer was resized since (MonoGame resizes it with the window)
+                }
                 globals.graphics.GraphicsDevice.GetBackBufferData(resolveData);
                 resolveTarget.SetData(resolveData);
                 globals.ForegroundBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);

@@ -434,7 +434,7 @@ namespace SpaceGame
 
         public override void Draw()
         {
-            globals.ForegroundBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
+            globals.ForegroundBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             globals.ForegroundBatch.Draw(globals.textures["Sky_Bg"], new Rectangle(globals.TitleSafe.Left, globals.TitleSafe.Top, globals.TitleSafe.Right, globals.TitleSafe.Bottom), new Color((byte)(255), (byte)(255), (byte)(255), (byte)255));
             globals.ForegroundBatch.End();
 
@@ -453,7 +453,7 @@ namespace SpaceGame
 
             globals.game.drawParticleSystems();
 
-            globals.ForegroundBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
+            globals.ForegroundBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             globals.ForegroundBatch.End();
 
             if (globals.bloom != null)
@@ -461,7 +461,7 @@ namespace SpaceGame
                 globals.bloom.Draw(globals.gameTime);
             }
 
-            globals.ForegroundBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
+            globals.ForegroundBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             if (ScreenState != MainScreenState.Buy)
             {

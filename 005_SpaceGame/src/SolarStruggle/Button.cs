@@ -109,9 +109,8 @@ namespace SpaceGame
             else if (highlighted && my_texture_selected != null)
                 texture = my_texture_selected;
 
-            // behind the text also when the screen sorts back to front
             if (texture != null)
-                globals.ForegroundBatch.Draw(texture, my_rectangle, null, Color.White, 0f, Vector2.Zero, my_effects, Math.Min(1f, my_layer_depth + 0.01f));
+                globals.ForegroundBatch.Draw(texture, my_rectangle, null, Color.White, 0f, Vector2.Zero, my_effects, my_layer_depth);
 
             if (string.IsNullOrEmpty(my_text))
                 return;

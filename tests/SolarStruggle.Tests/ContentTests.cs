@@ -51,7 +51,7 @@ namespace SolarStruggle.Tests
 		}
 
 		[Fact]
-		public void AssetListNamesEveryContentPathTheCodeLoads()
+		public void AssetListNamesEveryContentPathAndCueTheCodeLoads()
 		{
 			HashSet<string> listed = Assets().Select(f => Normal("Content/" + f[1])).ToHashSet();
 			List<string> paths = new List<string>();
@@ -67,6 +67,13 @@ namespace SolarStruggle.Tests
 				? !File.Exists(Path.Combine(AppContext.BaseDirectory, p.Replace('\\', '/')))
 				: !listed.Contains(Normal(p))).Distinct().ToArray();
 			Assert.Empty(missing);
+
+			// Cues: SoundBank.PlayCue throws for a name the sound bank lacks. Radio messages and mission endings get the language's number.
+			List<string> cues = new List<string>();
+			foreach (Match m in Regex.Matches(Code("005_SpaceGame/src"), @"(PlayCue|Play3DCue|playRadioMessage)\s*\(\s*""(\w+)""\s*(\+?)"))
+				cues.AddRange(m.Groups[1].Value == "playRadioMessage" ? new[] { m.Groups[2].Value + "_0", m.Groups[2].Value + "_1" }
+					: m.Groups[3].Value == "+" ? new[] { m.Groups[2].Value + "0", m.Groups[2].Value + "1" } : new[] { m.Groups[2].Value });
+			Assert.Empty(cues.Where(c => !listed.Contains(Normal("Content/Audio/" + c))).Distinct());
 		}
 
 		[Fact]

@@ -490,6 +490,7 @@ namespace SpaceGame.Scenarios
             if (!missionWon && Vector3.Distance(escapingScout.Position, map.GetMarkerByID("EscapePoint").mTranslation) <= 500)
             {
                 missionWon = true;
+                gotoEscapePoint.state = Objective.ObjectiveState._SUCCESS;
                 curStep = 0;
                 globals.counter.isActive = false;
             }

@@ -917,6 +917,7 @@ namespace SpaceGame
         {
             if (   obj is SpaceShip || obj is Asteroid || obj is Planet || obj is Pickup )
             {
+                globals.collisionManager.WaitForCollision(); // the collision pass reads the list of collidables
                 globals.collisionManager.UnregisterCollidable(obj.Collidable);
             }
         }
@@ -925,6 +926,7 @@ namespace SpaceGame
         {
             if (obj is SpaceShip || obj is Asteroid || obj is Planet || obj is Pickup)
             {
+                globals.collisionManager.WaitForCollision(); // the collision pass reads the list of collidables
                 globals.collisionManager.RegisterCollidable(obj.Collidable);
             }
         }
@@ -1602,7 +1604,7 @@ namespace SpaceGame
                 StreamWriter wr = new StreamWriter(
                         new FileStream(config_path, FileMode.OpenOrCreate));
 
-                wr.WriteLine(Languages.English); // 1
+                wr.WriteLine(globals.language); // 1
                 wr.WriteLine(1024); // 2
                 wr.WriteLine(768); // 3
                 wr.WriteLine("1.33"); // 4

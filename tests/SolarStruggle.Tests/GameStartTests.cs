@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SpaceGame;
@@ -15,10 +18,10 @@ namespace SolarStruggle.Tests
 	public class GameStartTests
 	{
 		// Each start is a process of its own, as a player's is: this assembly, with itself as startup hook, which plays the named script.
-		static void StartProcess(string config, string script)
+		static void StartProcess(string config, string script, params string[] switches)
 		{
 			string self = typeof(GameStartTests).Assembly.Location;
-			var info = new ProcessStartInfo(Environment.ProcessPath, new[] { "exec", self }) { RedirectStandardOutput = true, RedirectStandardError = true };
+			var info = new ProcessStartInfo(Environment.ProcessPath, new[] { "exec", self }.Concat(switches)) { RedirectStandardOutput = true, RedirectStandardError = true };
 			info.Environment["DOTNET_STARTUP_HOOKS"] = self;
 			info.Environment["XDG_CONFIG_HOME"] = config;
 			info.Environment[ScriptVariable] = script;
@@ -51,18 +54,27 @@ namespace SolarStruggle.Tests
 			}
 		}
 
-		// Starts the game as Program.RunProgram does and gives the named script the game and the keyboard's pressed keys.
-		internal static void Start(string script)
+		// Starts the game through Program.RunProgram with the start's switches and gives the named script the game and the
+		// keyboard's pressed keys. The script's driver joins the game on its thread through MonoGame's queue, and the device
+		// is made windowed and without multisampling (see NewConfig) once the game has its GraphicsDeviceManager.
+		internal static void Start(string script, string[] switches)
 		{
-			globals.game = new GameLocic();
-			object keys = typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			using (GameLocic game = globals.game)
+			Type threading = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading");
+			RuntimeHelpers.RunClassConstructor(threading.TypeHandle); // this thread is the game's
+			Driver driver = null;
+			new Thread(() =>
 			{
-				Driver driver = new Driver(game, (IEnumerable<object>)typeof(GameStartTests).GetMethod(script, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { game, keys }));
-				game.Components.Add(driver);
-				game.Run();
-				Assert.True(driver.Finished, "time-out in " + globals.GameState);
-			}
+				while (globals.graphics == null)
+					Thread.Yield();
+				globals.graphics.PreparingDeviceSettings += (sender, e) => { e.GraphicsDeviceInformation.PresentationParameters.IsFullScreen = false; e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 0; };
+				while (globals.game == null)
+					Thread.Yield();
+				object keys = typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				Action join = () => globals.game.Components.Add(driver = new Driver(globals.game, (IEnumerable<object>)typeof(GameStartTests).GetMethod(script, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { globals.game, keys })));
+				threading.GetMethod("BlockOnUIThread", BindingFlags.NonPublic | BindingFlags.Static, new[] { typeof(Action) }).Invoke(null, new object[] { join });
+			}) { IsBackground = true }.Start();
+			typeof(GameLocic).Assembly.GetType("SpaceGame.Program").GetMethod("RunProgram", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { switches });
+			Assert.True(driver != null && driver.Finished, "time-out in " + globals.GameState);
 		}
 
 		static bool Loaded(GameLocic game)
@@ -93,11 +105,12 @@ namespace SolarStruggle.Tests
 			Assert.Equal(State.WaitForMasterPlayer, game.mainScreen_PC.ScreenState);
 		}
 
-		// The first start: loading, intro, the main screen waiting for a key, which asks for a new profile.
+		// The first start: loading, intro, the main screen waiting for a key (in the language -lde chose), which asks for a new profile.
 		static IEnumerable<object> FirstStart(GameLocic game, List<Keys> keys)
 		{
 			foreach (object step in MainScreen(game))
 				yield return step;
+			Assert.Equal(Environment.GetCommandLineArgs().Contains("-lde") ? "Drücke eine beliebige Taste" : "Press any key", globals.strings["main_anyKey"]);
 			foreach (object step in Press(keys, Keys.Enter))
 				yield return step;
 			Assert.Equal(State.NewProfile, game.mainScreen_PC.ScreenState);
@@ -146,11 +159,17 @@ namespace SolarStruggle.Tests
 			return dir;
 		}
 
-		[Fact]
-		public void FirstStartReachesTheMainScreenWithEverythingLoadedAndAKeyAsksForANewProfile()
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void FirstStartReachesTheMainScreenWithEverythingLoadedAndAKeyAsksForANewProfile(bool german)
 		{
 			string config = NewConfig();
-			StartProcess(config, nameof(FirstStart));
+			string ini = Path.Combine(config, "Solar Struggle", "config.ini");
+			if (german) // with no config yet, the game writes it in the language the switch chose
+				File.Delete(ini);
+			StartProcess(config, nameof(FirstStart), german ? new[] { "-lde" } : new string[0]);
+			Assert.Equal(german ? "German" : "English", File.ReadLines(ini).First());
 			Directory.Delete(config, true);
 		}
 
@@ -173,7 +192,7 @@ public static class StartupHook
 		string script = Environment.GetEnvironmentVariable(SolarStruggle.Tests.GameStartTests.ScriptVariable);
 		if (script == null)
 			return;
-		try { SolarStruggle.Tests.GameStartTests.Start(script); }
+		try { SolarStruggle.Tests.GameStartTests.Start(script, Environment.GetCommandLineArgs().Skip(1).ToArray()); }
 		catch (Exception e) { Console.Error.WriteLine(e); Environment.Exit(1); }
 		Console.Write(script + " played");
 		Environment.Exit(0);

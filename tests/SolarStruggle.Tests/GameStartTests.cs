@@ -36,10 +36,13 @@ namespace SolarStruggle.Tests
 
 		internal const string ScriptVariable = "SOLARSTRUGGLE_TEST_START";
 
+		// MonoGame's queue of work for the game's thread.
+		static readonly Type MonoGameThreading = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading");
+
 		// Plays a script in the running game, a step each frame, and ends the game when the script ends.
 		class Driver : GameComponent
 		{
-			static readonly MethodInfo RunQueued = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
+			static readonly MethodInfo RunQueued = MonoGameThreading.GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
 			IEnumerator<object> script;
 			Stopwatch clock = Stopwatch.StartNew();
 			public bool Finished;
@@ -59,8 +62,7 @@ namespace SolarStruggle.Tests
 		// is made windowed and without multisampling (see NewConfig) once the game has its GraphicsDeviceManager.
 		internal static void Start(string script, string[] switches)
 		{
-			Type threading = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading");
-			RuntimeHelpers.RunClassConstructor(threading.TypeHandle); // this thread is the game's
+			RuntimeHelpers.RunClassConstructor(MonoGameThreading.TypeHandle); // this thread is the game's
 			Driver driver = null;
 			new Thread(() =>
 			{
@@ -71,7 +73,7 @@ namespace SolarStruggle.Tests
 					Thread.Yield();
 				object keys = typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 				Action join = () => globals.game.Components.Add(driver = new Driver(globals.game, (IEnumerable<object>)typeof(GameStartTests).GetMethod(script, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { globals.game, keys })));
-				threading.GetMethod("BlockOnUIThread", BindingFlags.NonPublic | BindingFlags.Static, new[] { typeof(Action) }).Invoke(null, new object[] { join });
+				MonoGameThreading.GetMethod("BlockOnUIThread", BindingFlags.NonPublic | BindingFlags.Static, new[] { typeof(Action) }).Invoke(null, new object[] { join });
 			}) { IsBackground = true }.Start();
 			typeof(GameLocic).Assembly.GetType("SpaceGame.Program").GetMethod("RunProgram", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { switches });
 			Assert.True(driver != null && driver.Finished, "time-out in " + globals.GameState);

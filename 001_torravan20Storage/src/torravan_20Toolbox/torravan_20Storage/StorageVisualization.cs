@@ -109,7 +109,7 @@ namespace torravan.Storage
 
 
                 my_sprite_batch.DrawString(my_font, my_display_string,
-                    display_string_offset + new Vector2(-my_display_string_half_measure.X, -my_font.LineSpacing) + my_display_string_half_measure,
+                    display_string_offset + new Vector2(-my_display_string_half_measure.X * 2f, -my_font.LineSpacing) + my_display_string_half_measure,
                     display_string_color, 0,
                     my_display_string_half_measure, font_scale,
                     SpriteEffects.None, 0);

@@ -18,7 +18,7 @@ namespace ZalnoVia.XnaUtilities
 
         protected override System.IO.Stream OpenStream(string assetName)
         {
-            string path = assetName + ".xnb";
+            string path = Path.Combine(RootDirectory, assetName + ".xnb");
             try {
             return new StreamFile(path);
             } catch (FileNotFoundException e) {

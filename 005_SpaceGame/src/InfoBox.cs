@@ -33,7 +33,7 @@ namespace SpaceGame
 
                 if (scenario != null)
                 {
-                    animationDirection = 1;
+                    animationDirection = (oldScenario != null) ? -1 : 1;
 
                     if (scenario.mapPosition.X > position.Width + (int)Math.Round(100 * globals.resizeFactor))
                     {

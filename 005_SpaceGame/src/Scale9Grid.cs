@@ -41,7 +41,7 @@ namespace Scale9Grid
             int third_w = source_w / 3;
             int third_h = source_h / 3;
 
-            Rectangle outter = new Rectangle(0, 0, third_w, third_h);
+            Rectangle outter = new Rectangle(source_rect.X, source_rect.Y, third_w, third_h);
             for (int i = 0; i < 9; i++)
             {
                 my_edge_rects[i] = outter;

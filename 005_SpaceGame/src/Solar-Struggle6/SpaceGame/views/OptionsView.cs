@@ -535,12 +535,13 @@ namespace SpaceGame
                     }
 
                 }
-                if (globals.curKeyState.IsKeyDown(globals.myMap.MenuOK) || globals.input_mediator.WasButtonPressed(Buttons.A))
+                if (globals.input_mediator.WasKeyPressed(globals.myMap.MenuOK) || globals.input_mediator.WasButtonPressed(Buttons.A))
                 {
                     if (selectedOption == 6 && Keyboard.isSelected) ClickKeyboard(null, null);
-                    else if (selectedOption == 7 && Gamepad.isSelected) ClickGamepad(null, null);
-                    else if (selectedOption == 8 && Apply.isSelected) ClickApply(null, null);
-                    else if (selectedOption == 9 && back.isSelected) ClickBack(null, null);
+                    else if (selectedOption == 7 && GeneralOptions.isSelected) ClickGeneralOptions(null, null);
+                    else if (selectedOption == 8 && Gamepad.isSelected) ClickGamepad(null, null);
+                    else if (selectedOption == 9 && Apply.isSelected) ClickApply(null, null);
+                    else if (selectedOption == 10 && back.isSelected) ClickBack(null, null);
                     else if (Keyboard.isSelected) ClickKeyboard(null, null);
                     else if (Gamepad.isSelected) ClickGamepad(null, null);
                     else if (Apply.isSelected) ClickApply(null, null);

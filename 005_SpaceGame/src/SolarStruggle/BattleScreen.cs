@@ -870,8 +870,10 @@ namespace SpaceGame
                         }
                         #endregion
 
-                        globals.players[0].ship.PrimaryFire = (globals.curKeyState.IsKeyDown(globals.myMap.PrimWeapon) || globals.curMouseState.LeftButton == ButtonState.Pressed || globals.curGamePadState.IsButtonDown(Buttons.A));
-                        globals.players[0].ship.SecondaryFire = (globals.curKeyState.IsKeyDown(globals.myMap.SecondaryWeapon) || globals.curMouseState.RightButton == ButtonState.Pressed || globals.curGamePadState.IsButtonDown(Buttons.B));
+                        if (globals.curKeyState.IsKeyDown(globals.myMap.PrimWeapon) || globals.curMouseState.LeftButton == ButtonState.Pressed)
+                            globals.players[0].ship.PrimaryFire = true;
+                        if (globals.curKeyState.IsKeyDown(globals.myMap.SecondaryWeapon) || globals.curMouseState.RightButton == ButtonState.Pressed)
+                            globals.players[0].ship.SecondaryFire = true;
 
                         if (globals.oldKeyState.IsKeyDown(globals.myMap.SelectTarget) && globals.curKeyState.IsKeyUp(globals.myMap.SelectTarget))
                         {

@@ -75,7 +75,7 @@ namespace SpaceGame
                 return;
             }
             if (globals.input_mediator.WasButtonPressed(Buttons.A) || globals.input_mediator.WasKeyPressed(globals.myMap.MenuOK) ||
-                                          globals.curMouseState.LeftButton == ButtonState.Pressed)
+                                          globals.curMouseState.LeftButton == ButtonState.Pressed && globals.oldMouseState.LeftButton == ButtonState.Released)
             {
                 SkipCurrentCredits();
             }

@@ -113,8 +113,8 @@ namespace SpaceGame
             int min_y = int.MaxValue;
             for(int i = 0; i < my_text_lines.Count; i++)
             {
-                max_x = Math.Max(max_x, (int)my_text_lines[i].position.X);
-                max_y = Math.Max(max_y, (int)my_text_lines[i].position.Y);
+                max_x = Math.Max(max_x, (int)(my_text_lines[i].position.X + sizes[i].X));
+                max_y = Math.Max(max_y, (int)(my_text_lines[i].position.Y + sizes[i].Y));
                 min_x = Math.Min(min_x, (int)my_text_lines[i].position.X);
                 min_y = Math.Min(min_y, (int)my_text_lines[i].position.Y);
             }

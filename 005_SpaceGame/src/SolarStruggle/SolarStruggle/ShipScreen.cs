@@ -599,12 +599,12 @@ namespace SpaceGame
                                 }
                             }
                             if ((globals.oldKeyState.IsKeyUp(Keys.Enter) && globals.curKeyState.IsKeyDown(Keys.Enter))
-                                || (globals.curGamePadState.IsButtonUp(Buttons.A) && globals.curGamePadState.IsButtonDown(Buttons.A)))
+                                || (globals.oldGamePadState.IsButtonUp(Buttons.A) && globals.curGamePadState.IsButtonDown(Buttons.A)))
                             {
                                 doClick();
                             }
                             if ((globals.oldKeyState.IsKeyUp(Keys.Escape) && globals.curKeyState.IsKeyDown(Keys.Escape))
-                                || (globals.curGamePadState.IsButtonUp(Buttons.B) && globals.curGamePadState.IsButtonDown(Buttons.B)))
+                                || (globals.oldGamePadState.IsButtonUp(Buttons.B) && globals.curGamePadState.IsButtonDown(Buttons.B)))
                             {
                                 selectedGroup = 0;
                             }

@@ -252,7 +252,7 @@ namespace SpaceGame {
             if (Lifetime <= 0) return;
             if (ci.OtherObject is SpaceShip && ci.OtherObject != Owner) {
                 SpaceShip ship = ci.OtherObject as SpaceShip;
-                if (ship.faction != ((SpaceShip) Owner).faction) {
+                if (!(Owner is SpaceShip) || ship.faction != ((SpaceShip) Owner).faction) {
                     if (Owner is SpaceShip) {
                         (Owner as SpaceShip).OnProjectileHit(this, ci.OtherObject);
                     }

@@ -24,7 +24,7 @@ namespace SpaceGame
         }
         public TargetTracker(SpaceShip pTarget)
         {
-
+            target = pTarget;
         }
         public TargetTracker(Vector3 pPosition)
         {

@@ -365,7 +365,7 @@ namespace SpaceGame
             else if (Vector3.Distance(aiTarget.Position, targets[0].target.getDisplacedPosition(destination)) > distance * .1f)
             {
                 // wait for the target
-                aiTarget.Throttle = System.Math.Max(10f, targets[0].target.CurVel / aiTarget.MaxVel);
+                aiTarget.Throttle = System.Math.Min(1f, targets[0].target.CurVel / aiTarget.MaxVel);
                 rotateToTarget(aiTarget, targets[0].target.getDisplacedPosition(destination));
             }
             else
@@ -463,8 +463,8 @@ namespace SpaceGame
                                 distanceBuffer / aiTarget.getPrimaryWeaponSpeed()) * aiSkill, velocityAdd)
                                 );
 
-                    float directionVar = MathHelper.WrapAngle(MathHelper.WrapAngle(GameObject.getTurningAngle(aiTarget.Position, pTarget.Position, aiTarget.rotation.Y)) - MathHelper.WrapAngle(aiTarget.rotation.Y)); 
-                    if (directionVar < 10)
+                    float directionVar = GameObject.getTurningAngle(aiTarget.Position, pTarget.Position, aiTarget.rotation.Y); 
+                    if (System.Math.Abs(directionVar) < MathHelper.ToRadians(10))
                     {
                         aiTarget.PrimaryFire = (usedWeapons == WeaponTypes.Primary || usedWeapons == WeaponTypes.Both);
                         aiTarget.SecondaryFire = (usedWeapons == WeaponTypes.Secondary || usedWeapons == WeaponTypes.Both);
@@ -517,7 +517,7 @@ namespace SpaceGame
         public void blockEvading(GameObject pTarget)
         {
             blockEvadingObject = pTarget;
-            blockEvadingDuration = 3000;
+            blockEvadingDuration = 3f;
         }
 
         private void evadeCapital(GameObject pObject)

@@ -65,6 +65,7 @@ namespace SpaceGame
         {
             my_font = font;
             my_text = text;
+            my_text_measure = my_font.MeasureString(my_text);
             my_width = scroller_width;
             my_position = -my_width;
         }

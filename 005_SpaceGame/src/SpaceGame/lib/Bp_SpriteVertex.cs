@@ -37,10 +37,10 @@ namespace SpaceGame
             new VertexElement( sizeof( float) *3, VertexElementFormat.Color, 
 				VertexElementUsage.Color, 0 ),
 
-            new VertexElement( sizeof( float )*7, VertexElementFormat.Vector3, 
+            new VertexElement( sizeof( float )*5, VertexElementFormat.Vector3, 
 				VertexElementUsage.TextureCoordinate, 0 ),
             
-            new VertexElement( sizeof( float )*10, VertexElementFormat.Vector3, 
+            new VertexElement( sizeof( float )*8, VertexElementFormat.Vector3, 
 				VertexElementUsage.TextureCoordinate,1 )
 
 		};

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SpaceGame;
 using torravan.Awards;
@@ -35,6 +39,20 @@ namespace SolarStruggle.Tests
             Assert.Equal(1, ClicksAfterPressAndRelease(new Point(150, 120), new Point(160, 125)));
             Assert.Equal(0, ClicksAfterPressAndRelease(new Point(50, 120), new Point(60, 125)));
             Assert.Equal(0, ClicksAfterPressAndRelease(new Point(150, 120), new Point(50, 125)));
+        }
+
+        [Fact]
+        public void TextIsBrokenIntoLinesOfTheWidthAndAWordWiderThanItKeepsALineOfItsOwn()
+        {
+            // every glyph 10 pixels wide
+            List<char> characters = " abcd".ToList();
+            List<Rectangle> glyphs = characters.Select(c => new Rectangle(0, 0, 10, 10)).ToList();
+            SpriteFont font = new SpriteFont(null, glyphs, glyphs, characters, 10, 0, characters.Select(c => new Vector3(0, 10, 0)).ToList(), ' ');
+            globals.resizeFactor = 1;
+
+            Task<List<string>> lines = Task.Run(() => Functions.formatString(font, "aaa bbb cccccccccccccccccccc dd", 100));
+            Assert.True(lines.Wait(10000));
+            Assert.Equal(new[] { "aaa bbb ", "cccccccccccccccccccc ", "dd " }, lines.Result);
         }
 
         [Fact]

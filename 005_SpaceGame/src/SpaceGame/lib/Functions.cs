@@ -50,7 +50,7 @@ namespace SpaceGame
             {
                 tmp = "";
 
-                while (i < paragraphs.Length && pFont.MeasureString(tmp + paragraphs[i]).X * globals.resizeFactor < pWidth)
+                while (i < paragraphs.Length && (tmp == "" || pFont.MeasureString(tmp + paragraphs[i]).X * globals.resizeFactor < pWidth))
                 {
                     if (paragraphs[i].Contains("#KeyLeft#"))
                         paragraphs[i] = paragraphs[i].Replace("#KeyLeft#", globals.myMap.Left.ToString());

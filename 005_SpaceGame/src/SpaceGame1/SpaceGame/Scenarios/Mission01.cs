@@ -1182,7 +1182,7 @@ namespace SpaceGame.Scenarios
                 ambushOutlaws2[ambushOutlaws2.Count - 1].showTargetRect = true;
                 ambushOutlaws2[ambushOutlaws2.Count - 1].mountWeapon(0, new FastGun(ambushOutlaws2[ambushOutlaws2.Count - 1].weapons[0], 2, 0.025f, new AP()));
                 ambushOutlaws2[ambushOutlaws2.Count - 1].mountWeapon(1, new FastGun(ambushOutlaws2[ambushOutlaws2.Count - 1].weapons[1], 2, 0.025f, new AP()));
-                ambushOutlaws2[ambushOutlaws2.Count - 1].systems[0].mountSystem(new ShieldGenerator(ambushOutlawLeader, 0.25f));
+                ambushOutlaws2[ambushOutlaws2.Count - 1].systems[0].mountSystem(new ShieldGenerator(currentOutlawShip, 0.25f));
                 ambushOutlaws2[ambushOutlaws2.Count - 1].RotationSpeed = 1.6f;
                 ambushOutlaws2[ambushOutlaws2.Count - 1].MaxVel = 8f;
                 ambushOutlaws2[ambushOutlaws2.Count - 1].hullArmor = 10f;

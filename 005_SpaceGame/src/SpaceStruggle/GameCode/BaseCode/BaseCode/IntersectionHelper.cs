@@ -78,7 +78,9 @@ namespace SpaceGame
             if (discriminant < 0)
                 return false;
             float t = -b - (float)Math.Sqrt(discriminant);
-            if (t > ray_length || t < 0)
+            if (t < 0)
+                t = 0;
+            if (t > ray_length)
                 return false;
 
             return true;
@@ -111,7 +113,9 @@ namespace SpaceGame
             if (discriminant < 0)
                 return false;
             float t = -b - (float)Math.Sqrt(discriminant);
-            if (t > ray_length || t < 0)
+            if (t < 0)
+                t = 0;
+            if (t > ray_length)
                 return false;
 
             return true;

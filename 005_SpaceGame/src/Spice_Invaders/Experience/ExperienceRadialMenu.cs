@@ -99,14 +99,14 @@ namespace SpaceGame
                 if (extra_icon != null)
                     into.Draw(extra_icon, box_position + box_size * IconPosition, null, text_color, 0.0f, Vector2.Zero, 0.6f, SpriteEffects.None, 1.0f);
 
-                if (item_cast.Item == null)
+                if (item_cast != null && item_cast.Item == null)
                 {
                     string no_item_equipped = globals.strings["skirmish_exp_not_populated"];
 
                     Vector2 center_offset = Skin.BigFont.MeasureString(no_item_equipped) * 0.5f;
                     into.DrawString(Skin.BigFont, no_item_equipped, box_position + box_size * (SlotEmptyPosition) - center_offset, text_color, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 1.0f);                    
                 }
-                else
+                else if (item_cast != null)
                 {
                     into.DrawString(Skin.BigFont, item_cast.Item.GetName(), box_position + box_size * (SlotNamePosition), text_color, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 1.0f);
                 }

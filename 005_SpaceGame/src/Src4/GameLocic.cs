@@ -133,7 +133,7 @@ namespace SpaceGame
             {
                 if (dm.Height >= 768 || dm.Width >= 1024)
                 {
-                    if (dm.Format == SurfaceFormat.Color && lastWidth != dm.Width && lastHeight != dm.Height) {
+                    if (dm.Format == SurfaceFormat.Color && (lastWidth != dm.Width || lastHeight != dm.Height)) {
                         globals.SupportedDisplayModes.Add(dm);
                         lastWidth = dm.Width;
                         lastHeight = dm.Height;

@@ -64,7 +64,7 @@ namespace SpaceGame
                 }
                 globals.graphics.GraphicsDevice.GetBackBufferData(resolveData);
                 resolveTarget.SetData(resolveData);
-                globals.ForegroundBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
+                globals.ForegroundBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque);
 
                 globals.graphics.GraphicsDevice.Textures[1] = my_current_tonemap;
                 foreach (EffectPass pass in my_correction_effect.CurrentTechnique.Passes)

@@ -42,7 +42,7 @@ namespace SpaceGame
                 );
                 if (my_cursor_position >= globals.award_manager.AwardList.Count - the_simultaneous_awards_visible)
                 {
-                    my_cursor_position = globals.award_manager.AwardList.Count - 1 - the_simultaneous_awards_visible;
+                    my_cursor_position = globals.award_manager.AwardList.Count - the_simultaneous_awards_visible;
                 }
                 if (my_cursor_position < 0)
                 {

@@ -1448,7 +1448,7 @@ namespace SpaceGame
             {
                 LevelableSupportGenerator gen = new LevelableSupportGenerator(enemy);
                 gen.Level = (int)Math.Floor((float)wave * 4.5f);
-                enemy.systems[0].mountSystem(gen);
+                enemy.systems[1].mountSystem(gen);
             }
 
             if (enemy.systems.Count > 3)

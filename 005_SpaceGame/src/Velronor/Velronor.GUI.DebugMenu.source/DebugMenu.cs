@@ -202,7 +202,7 @@ namespace Velronor.GUI.DebugMenu
                 {
                     if (pane.Name == ss[0])
                     {
-                        return pane.GetSubOption(name.Substring(name.IndexOf('.') + 1));
+                        return ss.Length == 1 ? pane : pane.GetSubOption(name.Substring(name.IndexOf('.') + 1));
                     }
                 }
 

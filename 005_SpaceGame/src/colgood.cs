@@ -291,6 +291,10 @@ namespace SolarStruggle.col
 					{
 						this.CheckCollisionList(col1, my_grid[i + 1, j + 1]);
 					}
+					if (i + 1 < ColumnCount && j - 1 >= 0)
+					{
+						this.CheckCollisionList(col1, my_grid[i + 1, j - 1]);
+					}
 				}
 
 				long after = SpaceGame.JobProfiler.TicksNow;
@@ -367,7 +371,7 @@ namespace SolarStruggle.col
 			// Check if test is needed
 			if(!act.GameObject.isActive || !to_test.GameObject.isActive) //don't test inactive obj's
 			{
-				return false;
+				return true;
 			}
 			if (to_test.CollisionCategory == eCollisionCategory.All && act.CollisionCategory == eCollisionCategory.All)
 			{

@@ -71,10 +71,11 @@ namespace SolarStruggle.Tests
         [Fact]
         public void GridPairsOverlappingObjectsInNeighbourCellsOnly()
         {
-            // a and b overlap across the border of two grid cells (x = 0), c is far away
-            Probe a = new Probe(-5, 100), b = new Probe(10, 100), c = new Probe(1000, 100);
+            // a and b overlap across the border of two grid cells (x = 0), c is far away;
+            // d and e overlap across the corner of four cells, e one column right and one row up of d
+            Probe a = new Probe(-5, 100), b = new Probe(10, 100), c = new Probe(1000, 100), d = new Probe(-5, 5), e = new Probe(5, -5);
             CollisionManager manager = new CollisionManager();
-            foreach (Probe p in new[] { a, b, c })
+            foreach (Probe p in new[] { a, b, c, d, e })
                 manager.RegisterCollidable(p.Collidable);
 
             globals.jobSystem.Start();
@@ -92,6 +93,8 @@ namespace SolarStruggle.Tests
             Assert.Equal(new GameObject[] { b }, a.Hits);
             Assert.Equal(new GameObject[] { a }, b.Hits);
             Assert.Empty(c.Hits);
+            Assert.Equal(new GameObject[] { e }, d.Hits);
+            Assert.Equal(new GameObject[] { d }, e.Hits);
         }
 
         [Fact]

@@ -69,6 +69,22 @@ namespace SolarStruggle.Tests
         }
 
         [Fact]
+        public void SegmentInsideASphereAndPolygonsOverlappingAwayFromTheOriginCollide()
+        {
+            CollisionSphere sphere = new CollisionSphere(Vector3.Zero, 10) { DisplacedPosition = new Vector3(100, 0, 100) };
+            LineSegment inside = new LineSegment { start = new Vector3(101, 0, 100), end = new Vector3(102, 0, 100) };
+            Assert.True(sphere.CheckCollision(ref inside));
+
+            ConvexPolygon square = new ConvexPolygon(new Vector2(0, 0), new Vector2(10, 0), new Vector2(10, 10), new Vector2(0, 10)) { DisplacedPosition = new Vector3(1000, 0, 1000) };
+            ConvexPolygon overlapping = new ConvexPolygon(new Vector2(0, 0), new Vector2(10, 0), new Vector2(10, 10), new Vector2(0, 10)) { DisplacedPosition = new Vector3(1005, 0, 1005) };
+            ConvexPolygon apart = new ConvexPolygon(new Vector2(0, 0), new Vector2(10, 0), new Vector2(10, 10), new Vector2(0, 10)) { DisplacedPosition = new Vector3(1020, 0, 1000) };
+            Vector3 penetration = Vector3.Zero;
+            Assert.True(square.CheckCollision(overlapping, ref penetration));
+            Assert.Equal(5, penetration.Length(), 3);
+            Assert.False(square.CheckCollision(apart, ref penetration));
+        }
+
+        [Fact]
         public void GridPairsOverlappingObjectsInNeighbourCellsOnly()
         {
             // a and b overlap across the border of two grid cells (x = 0), c is far away;

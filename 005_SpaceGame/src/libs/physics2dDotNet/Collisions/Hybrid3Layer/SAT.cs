@@ -24,7 +24,8 @@ namespace SpaceGame
             {
                 // retrieve the edges
                 Vector2 edge = edgeIndex < edgeCountA ?
-                    polygonA.WorldPoints[edgeIndex] : polygonB.WorldPoints[edgeIndex - edgeCountA];
+                    polygonA.WorldPoints[(edgeIndex + 1) % edgeCountA] - polygonA.WorldPoints[edgeIndex] :
+                    polygonB.WorldPoints[(edgeIndex - edgeCountA + 1) % edgeCountB] - polygonB.WorldPoints[edgeIndex - edgeCountA];
 
                 // that will give us a normal
                 Vector2 axis = new Vector2(-edge.Y, edge.X);

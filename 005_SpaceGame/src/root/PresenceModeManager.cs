@@ -31,7 +31,10 @@ namespace SpaceGame {
 
         public void PopPresenceMode() {
             if (my_presence_mode_stack.Count > 0) {
-                my_current_mode = my_presence_mode_stack.Pop();
+                my_presence_mode_stack.Pop();
+                if (my_presence_mode_stack.Count > 0) {
+                    my_current_mode = my_presence_mode_stack.Peek();
+                }
             }
 
             SetPresenceMode();

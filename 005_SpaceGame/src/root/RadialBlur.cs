@@ -51,7 +51,7 @@ namespace SpaceGame
                 globals.graphics.GraphicsDevice.GetBackBufferData(resolveData);
                 resolveTarget.SetData(resolveData);
 
-                globals.ForegroundBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
+                globals.ForegroundBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque);
 
                 foreach (EffectPass pass in globals.effects["post_radialBlur"].CurrentTechnique.Passes)
                 {

@@ -1,34 +1,26 @@
-namespace Menu {
-    internal class RadialMenuSkin {
-        public Microsoft.Xna.Framework.Graphics.Texture2D ButtonLeftStick, ButtonA, ButtonB, BlackIdentity;
-        public Microsoft.Xna.Framework.Graphics.Texture2D MenuBackground;
-        public Microsoft.Xna.Framework.Graphics.Texture2D ItemBackground;
-        public Microsoft.Xna.Framework.Graphics.Texture2D ActivationSprite;
-        public Microsoft.Xna.Framework.Graphics.Texture2D DeactivationSprite;
-        public Microsoft.Xna.Framework.Graphics.Texture2D InfoBackground, InfoDivider;
-        public Microsoft.Xna.Framework.Graphics.SpriteFont Font, FontWithoutShade, BigFont, HeadlineFont;
-        public Microsoft.Xna.Framework.Graphics.Texture2D Arrow;
-        public Microsoft.Xna.Framework.Graphics.Texture2D TowerIcon;
+namespace Menu
+{
+    class RadialMenuSkinDescription
+    {
+        public string ItemBackgroundTexture = "content/radial-menu/item-bg";
+        public string InfoBackgroundTexture = "content/textures/Box1";
+        public string ItemActivationSpriteTexture =
+            "content/radial-menu/skirmish/slot_hg_aktiv";
+        public string ItemDeactivatedSpriteTexture =
+            "content/radial-menu/skirmish/slot_disabled";
+        public string InfoDivider = "content/textures/skill-divider";
+        public string MenuBackground = "content/radial-menu/menu-bg";
 
-        public RadialMenuSkin(RadialMenuSkinDescription desc, Microsoft.Xna.Framework.Content.ContentManager c) {
-            LoadContent(c, desc);
-        }
+        public string Font = "Content/Titillium22";
+        public string BigFont = "Content/Titillium31_hud";
+		public string FontWithoutShade = "Content/Titillium34";
+		public string HeadlineFont = "Content/GothamNights";
 
-        protected virtual void LoadContent(Microsoft.Xna.Framework.Content.ContentManager c, RadialMenuSkinDescription desc) {
-            MenuBackground = c.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(desc.MenuBackground);
-            BlackIdentity = c.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(desc.PlainBlackTexture);
-            InfoBackground = c.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(desc.InfoBackgroundTexture);
-            InfoDivider = c.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(desc.InfoDivider);
-            ItemBackground = c.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(desc.ItemBackgroundTexture);
-            ActivationSprite = c.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(desc.ItemActivationSpriteTexture);
-            DeactivationSprite = c.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(desc.ItemDeactivatedSpriteTexture);
-            Font = c.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>(desc.Font);
-            BigFont = c.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>(desc.BigFont);
-            FontWithoutShade = c.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>(desc.FontWithoutShade);
-            HeadlineFont = c.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>(desc.HeadlineFont);
-            ButtonLeftStick = c.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(desc.ButtonLeftStick);
-            Arrow = c.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(desc.Arrow);
-            TowerIcon = c.Load<Microsoft.Xna.Framework.Graphics.Texture2D>(desc.TowerIcon);
-        }
+        public string PlainBlackTexture = "Content/textures/pureblack";
+        public string ButtonLeftStick = "Content/textures/ControllerLeftThumbstick";
+        public string ButtonA = "Content/textures/controllerBtnA";
+        public string ButtonB = "Content/textures/controllerBtnB";
+        public string Arrow = "Content/textures/TargetArrow";
+        public string TowerIcon = "Content/textures/tower_icon";
     }
 }

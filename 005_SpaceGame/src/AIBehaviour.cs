@@ -52,7 +52,7 @@ namespace SpaceGame
         public AIBehaviour(SpaceShip pAITarget, int pTauntRate)
         {
             aiTarget = pAITarget;
-            behaviour = -1;
+            behaviour = BEHAVIOUR_NONE;
         }
 
         public void setMoveToTarget(Vector3 pDestination)
@@ -187,7 +187,7 @@ namespace SpaceGame
             }
             if (blockEvadingDuration > 0)
                 blockEvadingDuration -= (float)globals.gameTime.ElapsedGameTime.TotalSeconds;
-            if (behaviour != -1)
+            if (behaviour != BEHAVIOUR_NONE)
             {
                 aiTarget.PrimaryFire = false;
                 aiTarget.SecondaryFire = false;

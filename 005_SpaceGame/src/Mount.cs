@@ -57,7 +57,7 @@ namespace SpaceGame
             ship = pShip;
             position = pPosition;
             startRotation = pStartRotation;
-            trigger = 0;
+            trigger = _None;
             isVisible = pVisible;
             minAngle = pMinAngle;
             maxAngle = pMaxAngle;

@@ -365,7 +365,7 @@ namespace SpaceGame
             torpedos = 0;
             for (int i = 0; i < weapons.Count; i++)
             {
-                if (weapons[i].weapon.type == 4)
+                if (weapons[i].weapon.type == Weapon._TorpedoLauncher)
                 {
                     curMissileType = MissileTypes.torpedo;
                     torpedos += (int)((TorpedoLauncher)weapons[i].weapon).missileSlots;
@@ -373,7 +373,7 @@ namespace SpaceGame
             }
             for (int i = 0; i < weapons.Count; i++)
             {
-                if (weapons[i].weapon.type == 3)
+                if (weapons[i].weapon.type == Weapon._MissileLauncher_guided)
                 {
                     curMissileType = MissileTypes.guided;
                     missiles_guided += (int)((MissileLauncherGuided)weapons[i].weapon).missileSlots;
@@ -381,7 +381,7 @@ namespace SpaceGame
             }
             for (int i = 0; i < weapons.Count; i++)
             {
-                if (weapons[i].weapon.type == 2)
+                if (weapons[i].weapon.type == Weapon._MissileLauncher)
                 {
                     missiles_unguided += (int)((MissileLauncher)weapons[i].weapon).missileSlots;
                     curMissileType = MissileTypes.unguided;
@@ -440,7 +440,7 @@ namespace SpaceGame
             float maxSpeed = 0.0f;
             for (int i = 0; i < weapons.Count; i++)
             {
-                if (weapons[i] != null && weapons[i].weapon != null && weapons[i].trigger == 1
+                if (weapons[i] != null && weapons[i].weapon != null && weapons[i].trigger == WeaponMount._Primary
                     && maxSpeed < this.weapons[i].weapon.velocity + this.CurVel)
                 {
                     maxSpeed = this.weapons[i].weapon.velocity + this.CurVel;
@@ -969,7 +969,7 @@ namespace SpaceGame
             {
                 for (int i = 0; i < weapons.Count; i++)
                 {
-                    if (weapons[i] != null && weapons[i].weapon != null && weapons[i].trigger == 1)
+                    if (weapons[i] != null && weapons[i].weapon != null && weapons[i].trigger == WeaponMount._Primary)
                         weapons[i].weapon.IsFireing = value;
                 }
             }
@@ -981,7 +981,7 @@ namespace SpaceGame
             {
                 for (int i = 0; i < weapons.Count; i++)
                 {
-                    if (weapons[i] != null && weapons[i].weapon != null && weapons[i].weapon.missileType == this.curMissileType && weapons[i].trigger == 2)
+                    if (weapons[i] != null && weapons[i].weapon != null && weapons[i].weapon.missileType == this.curMissileType && weapons[i].trigger == WeaponMount._Secondary)
                         weapons[i].weapon.IsFireing = value;
                 }
             }
@@ -1610,23 +1610,23 @@ namespace SpaceGame
             }
             public float front
             {
-                get { return my_array[0]; }
-                set { my_array[0] = value < MaxValue ? value : MaxValue; }
+                get { return my_array[_Front]; }
+                set { my_array[_Front] = value < MaxValue ? value : MaxValue; }
             }
             public float left
             {
-                get { return my_array[2]; }
-                set { my_array[2] = value < MaxValue ? value : MaxValue; }
+                get { return my_array[_Left]; }
+                set { my_array[_Left] = value < MaxValue ? value : MaxValue; }
             }
             public float right
             {
-                get { return my_array[3]; }
-                set { my_array[3] = value < MaxValue ? value : MaxValue; }
+                get { return my_array[_Right]; }
+                set { my_array[_Right] = value < MaxValue ? value : MaxValue; }
             }
             public float back
             {
-                get { return my_array[1]; }
-                set { my_array[1] = value < MaxValue ? value : MaxValue; }
+                get { return my_array[_Back]; }
+                set { my_array[_Back] = value < MaxValue ? value : MaxValue; }
             }
             public float GetTotal()
             {

@@ -229,13 +229,13 @@ namespace SpaceGame
 
         public override void Update()
         {
-            if (state == 3)
+            if (state == _Hidden)
             {
                 base.Update();
                 return;
             }
             globals.lensFlare.LightDirection = globals.players[0].ship.Position + new Vector3(1000000, 150000, -100000);
-            if (state == 2 && targetScreen == GameStates._BattleScreen)
+            if (state == _isHiding && targetScreen == GameStates._BattleScreen)
             {
                 globals.camera.switchCamera(CameraType.RotatingThirdPerson);
                 globals.camera.cameraTarget = globals.players[0].ship.Position;
@@ -287,7 +287,7 @@ namespace SpaceGame
                 if (selectedMount == pID)
                 {
                     globals.ForegroundBatch.Draw(globals.textures["EquipmentSlot_Selected"], mountPos[pID], null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, SpriteEffects.None, 0);
-                    if (globals.players[0].ship.weapons[pID].weapon.type != -1 && globals.players[0].ship.weapons[pID].weapon.type != 2)
+                    if (globals.players[0].ship.weapons[pID].weapon.type != Weapon._None && globals.players[0].ship.weapons[pID].weapon.type != Weapon._MissileLauncher)
                     {
                         globals.players[0].ship.weapons[pID].weapon.curHighlightPower = 0.4f;
                     }
@@ -391,7 +391,7 @@ namespace SpaceGame
 
         public override void Draw()
         {
-            if (state == 3) return;
+            if (state == _Hidden) return;
             globals.skyBox.draw();
             globals.lensFlare.Draw(globals.gameTime);
             AsteroidsDrawer.Draw();

@@ -170,7 +170,7 @@ namespace SpaceGame
 
       public virtual float getMaxRange()
       {
-         if (type == 2 || type == 3)
+         if (type == _MissileLauncher || type == _MissileLauncher_guided)
          {
             return 12000;
          }

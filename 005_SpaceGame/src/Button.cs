@@ -118,8 +118,7 @@ namespace SpaceGame
             float scale = Math.Min(1f, Math.Min((my_rectangle.Width - 10) / size.X, my_rectangle.Height / size.Y));
             if (highlighted)
                 scale *= 1f + 0.03f * (float)Math.Sin(my_pulse_time * 6f);
-            Vector2 center = new Vector2(my_rectangle.Center.X, my_rectangle.Center.Y);
-            globals.ForegroundBatch.DrawString(myFont, my_text, center, highlighted ? Color.Gold : Color.Silver, 0f, size * 0.5f, scale, SpriteEffects.None, my_layer_depth);
+            globals.ForegroundBatch.DrawString(myFont, my_text, my_rectangle.Center.ToVector2(), highlighted ? Color.Gold : Color.Silver, 0f, size * 0.5f, scale, SpriteEffects.None, my_layer_depth);
         }
     }
 }

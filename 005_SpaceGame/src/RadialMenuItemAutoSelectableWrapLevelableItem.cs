@@ -52,8 +52,7 @@ namespace SpaceGame
                 base.DrawForeground(into, center_position, angle, transition);
                 return;
             }
-            bool affordable = !(my_item.GetXPNeededForLevel(my_item.Level + 1) > my_xp_store.ExperiencePoints);
-            DrawItem(into, my_skin, my_item.Icon, HasTowerIcon, !affordable, center_position, transition);
+            DrawItem(into, my_skin, my_item.Icon, HasTowerIcon, my_item.GetXPNeededForLevel(my_item.Level + 1) > my_xp_store.ExperiencePoints, center_position, transition);
         }
 
         /// <summary>

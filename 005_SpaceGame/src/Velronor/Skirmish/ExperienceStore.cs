@@ -38,8 +38,3 @@ namespace Velronor.Skirmish
         }
     }
 }
-
-// Skirmish.cs imports this namespace; it uses none of its types.
-namespace TexturesetHelper
-{
-}

@@ -49,7 +49,7 @@ static class EffectWriter
 
 	public static byte[] Build(string[] args)
 	{
-		var ps = new List<Param>();
+		var parameters = new List<Param>();
 		string[] techniques = { "Main" };
 		string baseColor = "FFFFFFFF", blend = null, depth = null, cull = null;
 		bool sprite = false;
@@ -68,15 +68,15 @@ static class EffectWriter
 					string[] f = a.Split(':');
 					string type = f[1].Split('[')[0];
 					int count = f[1].Contains('[') ? int.Parse(f[1].Split('[', ']')[1]) : 0;
-					ps.Add(new Param { Name = f[0], Type = type, Count = count, Role = f.Length > 2 && f[2] != "" ? f[2] : null,
+					parameters.Add(new Param { Name = f[0], Type = type, Count = count, Role = f.Length > 2 && f[2] != "" ? f[2] : null,
 						Values = f.Length > 3 ? f[3].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray() : null });
 					break;
 			}
 		}
-		if (sprite && !ps.Any(p => p.Role == "tex"))
-			ps.Add(new Param { Name = "Texture", Type = "texture2D", Role = "tex" });
+		if (sprite && !parameters.Any(p => p.Role == "tex"))
+			parameters.Add(new Param { Name = "Texture", Type = "texture2D", Role = "tex" });
 		int vsRegs = 0, psRegs = 0;
-		foreach (Param p in ps.Where(p => p.Role != null && p.Role != "tex"))
+		foreach (Param p in parameters.Where(p => p.Role != null && p.Role != "tex"))
 		{
 			if (VertexRoles.Contains(p.Role))
 			{
@@ -86,15 +86,15 @@ static class EffectWriter
 			else
 				p.Reg = psRegs++;
 		}
-		Param R(string role) => ps.FirstOrDefault(p => p.Role == role);
+		Param R(string role) => parameters.FirstOrDefault(p => p.Role == role);
 
 		var body = new MemoryStream();
 		var w = new BinaryWriter(body);
 		var buffers = new List<(string name, int regs, List<Param> members)>();
 		if (vsRegs > 0)
-			buffers.Add(("vs_uniforms_vec4", vsRegs, ps.Where(p => p.Reg >= 0 && VertexRoles.Contains(p.Role)).ToList()));
+			buffers.Add(("vs_uniforms_vec4", vsRegs, parameters.Where(p => p.Reg >= 0 && VertexRoles.Contains(p.Role)).ToList()));
 		if (psRegs > 0)
-			buffers.Add(("ps_uniforms_vec4", psRegs, ps.Where(p => p.Reg >= 0 && !VertexRoles.Contains(p.Role)).ToList()));
+			buffers.Add(("ps_uniforms_vec4", psRegs, parameters.Where(p => p.Reg >= 0 && !VertexRoles.Contains(p.Role)).ToList()));
 		w.Write(buffers.Count);
 		foreach (var b in buffers)
 		{
@@ -103,7 +103,7 @@ static class EffectWriter
 			w.Write(b.members.Count);
 			foreach (Param p in b.members)
 			{
-				w.Write(ps.IndexOf(p));
+				w.Write(parameters.IndexOf(p));
 				w.Write((ushort)(p.Reg * 16));
 			}
 		}
@@ -112,10 +112,10 @@ static class EffectWriter
 		w.Write(sprite ? 1 : 2);
 		if (!sprite)
 			WriteShader(w, true, VertexShader(vsRegs, R), null, 0, vsRegs > 0 ? 0 : -1);
-		WriteShader(w, false, PixelShader(psRegs, tex, R, baseColor, sprite), tex == null ? null : tex.Type, ps.IndexOf(tex), psRegs > 0 ? buffers.Count - 1 : -1);
+		WriteShader(w, false, PixelShader(psRegs, tex, R, baseColor, sprite), tex == null ? null : tex.Type, parameters.IndexOf(tex), psRegs > 0 ? buffers.Count - 1 : -1);
 
-		w.Write(ps.Count);
-		foreach (Param p in ps)
+		w.Write(parameters.Count);
+		foreach (Param p in parameters)
 			WriteParam(w, p.Name, p.Type, p.Count, p.Values);
 
 		w.Write(techniques.Length);

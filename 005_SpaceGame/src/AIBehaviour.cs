@@ -365,7 +365,7 @@ namespace SpaceGame
             else if (Vector3.Distance(aiTarget.Position, targets[0].target.getDisplacedPosition(destination)) > distance * .1f)
             {
                 // wait for the target
-                aiTarget.Throttle = System.Math.Min(1f, targets[0].target.CurVel / aiTarget.MaxVel);
+                aiTarget.Throttle = targets[0].target.CurVel / aiTarget.MaxVel;
                 rotateToTarget(aiTarget, targets[0].target.getDisplacedPosition(destination));
             }
             else

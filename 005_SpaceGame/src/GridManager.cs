@@ -26,10 +26,9 @@ public class GridManager
 	
 	public List<GameObject> getObjects(GameObject pObject, int pRange)
 	{
+		objectBuffer.Clear();
 		if(isInPlayField(pObject))
 		{
-			objectBuffer.Clear();
-			
 			posBuffer.X = (int) ((pObject.Position.X - gridDimensions.X) / gridZoneSize.X);
 			posBuffer.Y = (int) ((pObject.Position.Z - gridDimensions.Y) / gridZoneSize.Y);
 			

@@ -114,6 +114,19 @@ namespace SolarStruggle.Tests
         }
 
         [Fact]
+        public void GridManagerFindsNoNeighboursForAnObjectOutsideItsField()
+        {
+            Probe a = new Probe(10, 10), b = new Probe(20, 20), outside = new Probe(5000, 0);
+            GridManager grid = new GridManager();
+            grid.reset(Vector3.Zero, 1000);
+            grid.registerObject(a);
+            grid.registerObject(b);
+
+            Assert.Equal(new GameObject[] { b }, grid.getObjects(a, 1));
+            Assert.Empty(grid.getObjects(outside, 1));
+        }
+
+        [Fact]
         public void JobSystemRunsQueuedJobsToCompletionInOrder()
         {
             List<string> ran = new List<string>();

@@ -27,7 +27,7 @@ namespace JadeSDK
             return file;
         }
 
-        private static Stream Stream(StreamFile* file)
+        internal static Stream Stream(StreamFile* file)
         {
             return (Stream)GCHandle.FromIntPtr(file->my_stream).Target;
         }
@@ -57,9 +57,14 @@ namespace JadeSDK
     }
 
     /// <summary>A file with random read access.</summary>
-    public struct SeekFile
+    public unsafe struct SeekFile
     {
         public StreamFile File;
+
+        public static long Seek(SeekFile* file, long offset, SeekOrigin origin)
+        {
+            return StreamFile.Stream(&file->File).Seek(offset, origin);
+        }
     }
 
     /// <summary>A file held in memory.</summary>

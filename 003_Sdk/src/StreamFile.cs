@@ -203,6 +203,17 @@ namespace ZalnoVia {
 				return result;
 			}	
 		}
+
+		/// <summary>
+		/// Sets the position of the SeekFile relative to origin and
+		/// returns the new position.
+		/// </summary>
+		unsafe public override long Seek (long offset, SeekOrigin origin) {
+			if (my_file == null) {
+				throw new ObjectDisposedException("File");
+			}
+			return JadeSDK.SeekFile.Seek(as_stream_file(), offset, origin);
+		}
     }
 
 	/// <summary>
